@@ -1,0 +1,10 @@
+namespace NicoNico.API.Request
+{
+    public struct LoginDataSet
+    {
+        public string MailAddress;
+        public string Password;
+        public bool LoggedIn;
+        public string UserId;
+    }
+}
