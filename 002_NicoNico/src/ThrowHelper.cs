@@ -12,6 +12,51 @@ namespace NicoNico
 	internal static class ThrowHelper
 	{
 		/// <summary>
+		/// 例外を送出する引数の名前。
+		/// </summary>
+		internal enum ExceptionArgument
+		{
+			array,
+			capacity,
+			dictionary,
+			index,
+			key,
+			value,
+		}
+
+		/// <summary>
+		/// 引数がnull参照の場合にスローする例外。
+		/// </summary>
+		internal static void ArgumentNullException(ExceptionArgument argument)
+		{
+			throw new ArgumentNullException(argument.ToString());
+		}
+
+		/// <summary>
+		/// 値が有効化未定義の場合にスローする例外。
+		/// </summary>
+		internal static void ArgumentOutOfRangeException(ExceptionArgument argument)
+		{
+			throw new ArgumentOutOfRangeException(argument.ToString());
+		}
+
+		/// <summary>
+		/// コレクションの長さが一定よりも満たない場合にスローする例外。
+		/// </summary>
+		internal static void ArgumentSmallOfSizeException(ExceptionArgument argument)
+		{
+			throw new ArgumentSmallOfSizeException(argument.ToString());
+		}
+
+		/// <summary>
+		/// 引数の型が不正な場合にスローする例外。
+		/// </summary>
+		internal static void ArgumentInvalidTypeException(ExceptionArgument argument)
+		{
+			throw new ArgumentInvalidTypeException(argument.ToString());
+		}
+
+		/// <summary>
 		/// 操作がサポートされていない場合にスローされる例外。
 		/// </summary>
 		internal static void NotSupportedException()

@@ -6,6 +6,8 @@ using System.Diagnostics;
 using System.Xml.Serialization;
 using System.Xml.Schema;
 
+using ExceptionArgument = NicoNico.ThrowHelper.ExceptionArgument;
+
 namespace NicoNico.Collections {
 	/// <summary>
 	/// キーセットの末部でキーと値のペアを保持するディクショナリを表します。
@@ -310,6 +312,15 @@ namespace NicoNico.Collections {
 		}
 
 		/// <summary>
+		/// OrderedDictionary&lt;TKey, TValue&gt; に値が含まれているかどうかを判断します。
+		/// </summary>
+		/// <param name="value">検索する値</param>
+		/// <returns>value が OrderedDictionary&lt;TKey, TValue&gt; に含まれている場合は true。それ以外の場合は、false。</returns>
+		public bool ContainsValue(TValue value) {
+			return _tree.ContainsValue(value);
+		}
+
+		/// <summary>
 		/// 挿入順序で要素を反復処理する列挙子を返します。
 		/// </summary>
 		/// <returns>コレクションの列挙子</returns>
@@ -584,6 +595,10 @@ namespace NicoNico.Collections {
 
 		void System.Collections.Generic.ICollection<KeyValuePair<TKey, TValue>>.Add(KeyValuePair<TKey, TValue> item) {
 			Add(item.Key, item.Value);
+		}
+
+		bool System.Collections.Generic.ICollection<KeyValuePair<TKey, TValue>>.Contains(KeyValuePair<TKey, TValue> item) {
+			return (_tree as System.Collections.Generic.ICollection<KeyValuePair<TKey, TValue>>).Contains(item);
 		}
 
 		bool System.Collections.Generic.ICollection<KeyValuePair<TKey, TValue>>.Remove(KeyValuePair<TKey, TValue> item) {

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 
+using ExceptionArgument = NicoNico.ThrowHelper.ExceptionArgument;
+
 namespace NicoNico.Collections
 {
     [DebuggerDisplay("Count = {Count}")]

@@ -904,6 +904,20 @@ namespace NicoNico.Collections
 		}
 
 		/// <summary>
+		/// 指定した値が RedBlackTree 内に存在するかどうかを示す値を返します。
+		/// </summary>
+		/// <param name="value">検索する値。</param>
+		/// <returns>RedBlackTree に value が見つかった場合は true。それ以外の場合は false。</returns>
+		public bool ContainsValue(TValue value)
+		{
+			foreach (var pair in this)
+			{
+				if (EqualityComparer<TValue>.Default.Equals(value, pair.Value)) return true;
+			}
+			return false;
+		}
+
+		/// <summary>
 		/// キーの順に反復処理する列挙子を返します。
 		/// </summary>
 		/// <returns>キーと値の組を列挙する列挙子。</returns>

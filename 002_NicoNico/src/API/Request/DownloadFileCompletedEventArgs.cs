@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using NicoNico.API.Response;
 using NicoNico.Exceptions;
 
 namespace NicoNico.API.Request {

@@ -1,4 +1,3 @@
-using NicoNico.Streaming;
 
 namespace NicoNico.API.Request
 {

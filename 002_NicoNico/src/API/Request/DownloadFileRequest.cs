@@ -3,7 +3,6 @@ using System.Threading;
 using System.Net;
 using System.IO;
 using System.Diagnostics;
-using NicoNico.Utilities;
 
 namespace NicoNico.API.Request
 {

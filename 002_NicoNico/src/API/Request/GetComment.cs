@@ -1,4 +1,3 @@
-using NicoNico.Utilities;
 
 namespace NicoNico.API.Request
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Web;
 using System.Collections.Generic;
-using NicoNico.Utilities;
 
 namespace NicoNico.API.Request
 {

@@ -1,6 +1,5 @@
 using System;
 using NicoNico.Exceptions;
-using NicoNico.Utilities;
 
 namespace NicoNico.API.Request
 {

@@ -1,4 +1,3 @@
-using NicoNico.Download;
 
 namespace Browser.Boon.Collections
 {

@@ -36,4 +36,12 @@ namespace Browser.Boon.Net
 		INTERNET_OPEN_TYPE_PROXY = 3,
 		INTERNET_OPEN_TYPE_PRECONFIG_WITH_NO_AUTOPROXY = 4,
 	}
+
+	/// <summary>
+	/// UrlMkSetSessionOption に渡すオプション
+	/// </summary>
+	public enum InternetOption : int
+	{
+		INTERNET_OPTION_PROXY = 38,
+	}
 }
