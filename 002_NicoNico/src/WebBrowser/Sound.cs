@@ -17,6 +17,10 @@ namespace WebBrowser {
       if(!"1".Equals(Config.GetInstance().sound_flg)) {
         return;
       }
+      // Mono's player spins without end on a machine with no sound device, so none is started there.
+      if(Environment.OSVersion.Platform == PlatformID.Unix && !Directory.Exists("/dev/snd")) {
+        return;
+      }
       try {
         new SoundPlayer(Path.Combine("sound", no + ".wav")).Play();
       } catch(Exception) {
