@@ -198,6 +198,7 @@ namespace NicoNico.API.Request
 			req.Method = "GET";
 			req.CookieContainer = _sessionInfo.Cookies;
 			req.Timeout = _sessionInfo.Timeout;
+			if (_sessionInfo.WebProxy != null) req.Proxy = _sessionInfo.WebProxy;
 			req.Accept = "*/*";
 			// With decompression on, the response stream that GetResponseText reads is already
 			// decoded text bytes.
@@ -224,6 +225,7 @@ namespace NicoNico.API.Request
 			req.Method = "POST";
 			req.CookieContainer = _sessionInfo.Cookies;
 			req.Timeout = _sessionInfo.Timeout;
+			if (_sessionInfo.WebProxy != null) req.Proxy = _sessionInfo.WebProxy;
 			req.ContentType = "application/x-www-form-urlencoded";
 			req.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
 

@@ -87,8 +87,8 @@ namespace NicoNico.API.Request
 
             if (result.IsCompleted)
             {
-                HttpWebResponse res = (HttpWebResponse)req.EndGetResponse(result);
-                _dataSet.Cookies.Add(res.Cookies);
+                using (HttpWebResponse res = (HttpWebResponse)req.EndGetResponse(result))
+                    _dataSet.Cookies.Add(res.Cookies);
             }
         }
     }

@@ -218,8 +218,8 @@ namespace NicoNico.API.Request
             }
 
             // Reached on end of stream or cancel; closes both streams and then wakes the waiting
-            // worker.
-            asyncResult.AsyncWaitHandle.Close();
+            // worker. The read's wait handle is left open: a finished read may be a shared, cached
+            // task (Mono), whose handle later reads still wait on.
             _watch.Stop();
             _stream.Close();
             _file.Close();

@@ -151,7 +151,7 @@ namespace NicoNico.API.Request
 		{
 			_dataSet.SetVideoInfo(videoInfo);
 			_dataSet.When = when;
-			_dataSet.When = resFrom;
+			_dataSet.ResFrom = resFrom;
 			// The key is computed before the packet is built, because CreateGetCommentRequest
 			// reads it.
 			_dataSet.WaybackKey = GetWaybackKey(videoInfo.ThreadId);
