@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Threading;
+using Browser.Boon.Net;
 using NicoNico.API;
 using NicoNico.API.Request;
 
@@ -39,5 +40,8 @@ class Program
         nico.DownloadFileAsync(video.FileUrl, path, 50);
         done.WaitOne();
         File.Delete(path);
+
+        Console.WriteLine("Urlmon.InternetOptionProxy (set): " + Urlmon.InternetOptionProxy(InternetOpenType.INTERNET_OPEN_TYPE_PROXY, "127.0.0.1:8080", "<local>"));
+        Console.WriteLine("Urlmon.InternetOptionProxy (clear): " + Urlmon.InternetOptionProxy(InternetOpenType.INTERNET_OPEN_TYPE_DIRECT));
     }
 }
