@@ -29,7 +29,7 @@ namespace NicoNico
 		/// </summary>
 		internal static void ArgumentNullException(ExceptionArgument argument)
 		{
-			throw new ArgumentNullException(argument.ToString());
+			ArgumentNullException(argument.ToString());
 		}
 
 		/// <summary>
@@ -37,7 +37,7 @@ namespace NicoNico
 		/// </summary>
 		internal static void ArgumentOutOfRangeException(ExceptionArgument argument)
 		{
-			throw new ArgumentOutOfRangeException(argument.ToString());
+			ArgumentOutOfRangeException(argument.ToString());
 		}
 
 		/// <summary>
@@ -45,7 +45,7 @@ namespace NicoNico
 		/// </summary>
 		internal static void ArgumentSmallOfSizeException(ExceptionArgument argument)
 		{
-			throw new ArgumentSmallOfSizeException(argument.ToString());
+			ArgumentSmallOfSizeException(argument.ToString());
 		}
 
 		/// <summary>
@@ -53,7 +53,7 @@ namespace NicoNico
 		/// </summary>
 		internal static void ArgumentInvalidTypeException(ExceptionArgument argument)
 		{
-			throw new ArgumentInvalidTypeException(argument.ToString());
+			ArgumentInvalidTypeException(argument.ToString());
 		}
 
 		/// <summary>

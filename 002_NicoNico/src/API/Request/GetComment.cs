@@ -1,4 +1,3 @@
-
 namespace NicoNico.API.Request
 {
     /// <summary>

@@ -1,4 +1,3 @@
-
 namespace Browser.Boon.Collections
 {
     /// <summary>
