@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
+using StandIn;
 using WebBrowser;
 using Xunit;
 
@@ -12,29 +15,215 @@ namespace Tests
 {
     public class ProgramTests
     {
+        const BindingFlags Instance = BindingFlags.NonPublic | BindingFlags.Instance;
+
+        static readonly string[] Buttons = { "button1", "button2", "button4", "button5", "btn_ninki", "btn_come", "btn_sai", "btn_new", "btn_rireki", "lgn_btn" };
+
+        static FieldInfo Field(object target, string name)
+        {
+            Type type = target.GetType();
+            while (type.GetField(name, Instance) == null) type = type.BaseType;
+            return type.GetField(name, Instance);
+        }
+
+        static T Get<T>(object target, string name)
+        {
+            return (T)Field(target, name).GetValue(target);
+        }
+
         static void SetField(object target, string name, object value)
         {
-            target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+            Field(target, name).SetValue(target, value);
+        }
+
+        static object Call(object target, string name, params object[] args)
+        {
+            Type type = target.GetType();
+            while (type.GetMethod(name, Instance) == null) type = type.BaseType;
+            return type.GetMethod(name, Instance).Invoke(target, args);
+        }
+
+        static void Click(object target, string handler)
+        {
+            Call(target, handler, target, EventArgs.Empty);
+        }
+
+        static Config FreshConfig()
+        {
+            typeof(Config).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            return Config.GetInstance();
+        }
+
+        // Runs what a click runs while a timer hands each dialog that opens to answer, then closes
+        // it, and returns what each said: a message box's text (Mono's message box keeps it in
+        // msgbox_text), else the dialog's type.
+        static List<string> WithDialogs(Action run, Action<Form> answer = null)
+        {
+            var seen = new List<string>();
+            var handled = new List<Form>();
+            Exception failed = null;
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += delegate
+            {
+                foreach (Form open in Application.OpenForms)
+                {
+                    if (handled.Contains(open)) continue;
+                    handled.Add(open);
+                    FieldInfo text = open.GetType().GetField("msgbox_text", Instance);
+                    seen.Add(text != null ? (string)text.GetValue(open) : open.GetType().Name);
+                    open.BeginInvoke((MethodInvoker)delegate
+                    {
+                        try { if (text == null && answer != null) answer(open); }
+                        catch (Exception e) { failed = e; }
+                        open.Close();
+                    });
+                    return;
+                }
+            };
+            timer.Start();
+            try { run(); }
+            finally { timer.Dispose(); }
+            Assert.Null(failed);
+            return seen;
+        }
+
+        static void AssertButtons(Form1 form, bool enabled)
+        {
+            foreach (string name in Buttons) Assert.True(enabled == Get<Button>(form, name).Enabled, name);
+            Assert.Equal(!enabled, Get<Button>(form, "casel_btn").Enabled);
         }
 
         [Fact]
-        public void ConfigSurvivesSaveAndFreshLoad()
+        public void StartUpCheckFollowsTheAppServersAnswer()
         {
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            try
+            {
+                foreach (string answer in new[] { "-1", "2.0.0.0", "1.0.0.0", null })
+                {
+                    var server = new StandInServer(0, answer ?? "1.0.0.0");
+                    server.Start();
+                    WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + server.Port);
+                    if (answer == null) server.Stop();
+
+                    Form1 form = new Form1();
+                    bool started = false;
+                    var seen = WithDialogs(() => started = (bool)Call(form, "IsCheck"));
+                    bool notice = Get<bool>(form, "IsOsirase");
+                    form.Dispose();
+                    if (answer != null) server.Stop();
+
+                    if (answer == "-1")
+                    {
+                        Assert.False(started);
+                        Assert.StartsWith("セキュリティ上の問題から", Assert.Single(seen));
+                    }
+                    else if (answer == null)
+                    {
+                        Assert.False(started);
+                        Assert.StartsWith("ネットに接続できる環境でないため", Assert.Single(seen));
+                    }
+                    else
+                    {
+                        Assert.True(started);
+                        Assert.Empty(seen);
+                        Assert.Equal(answer == "2.0.0.0", notice);
+                    }
+                }
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+            }
+        }
+
+        [Fact]
+        public void LoginAsksForSettingsOrReplaysTheSiteStepsUntilCancelled()
+        {
+            MySite.GetInstance().Load();
             Config config = Config.GetInstance();
-            config.id = "user@example.com";
-            config.cdisp_flg = "0";
-            config.window_width = "800";
-            config.Save();
+            config.id = "";
+            config.pass = "";
+            Form1 form = new Form1();
+
+            var seen = WithDialogs(() => Click(form, "button2_Click_1"));
+            Assert.Equal(2, seen.Count);
+            Assert.StartsWith("ログイン設定画面から", seen[0]);
+            Assert.Equal("HomeForm", seen[1]);
+            AssertButtons(form, true);
+
+            config.id = "taro@example.com";
+            config.pass = "secret1";
+            Assert.Empty(WithDialogs(() => Click(form, "button2_Click_1")));
+            Assert.Equal(2, Get<ProgressBar>(form, "progressBar1").Maximum);
+            Assert.Equal("taro@example.com", Get<string>(form, "loginName"));
+            AssertButtons(form, false);
+
+            Click(form, "casel_btn_Click");
+            AssertButtons(form, true);
+            form.Dispose();
+        }
+
+        [Fact]
+        public void SearchNeedsTheLogoutLinkAndAKeywordAndStripsTheFolderName()
+        {
+            Form1 form = new Form1();
+            TextBox keyword = Get<TextBox>(form, "keyword_txt");
+            keyword.Text = "cat";
+
+            Assert.Equal(new[] { "ログインして下さい" }, WithDialogs(() => Click(form, "button1_Click")));
+            AssertButtons(form, true);
+
+            SetField(form, "html_base", "<a href=\"https://secure.nicovideo.jp/secure/logout\">ログアウト</a>");
+            keyword.Text = "";
+            Assert.Equal(new[] { "キーワードを入力して下さい" }, WithDialogs(() => Click(form, "button1_Click")));
+            AssertButtons(form, true);
+
+            keyword.Text = "a\\b/c:d*e?f\"g<h>i|j";
+            Assert.Empty(WithDialogs(() => Click(form, "button1_Click")));
+            Assert.Equal("abcdefghij", Get<string>(form, "keyword_dir"));
+            AssertButtons(form, false);
+            form.Dispose();
+        }
+
+        [Fact]
+        public void SettingsScreensAndClosingSaveToConfig()
+        {
+            Config config = FreshConfig();
+            config.id = "";
+            config.pass = "";
             config.cdisp_flg = "1";
+            config.sound_flg = "1";
+            Form1 form = new Form1();
 
-            typeof(Config).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            Config loaded = Config.GetInstance();
+            WithDialogs(() => Click(form, "バージョン情報ToolStripMenuItem_Click"), dialog =>
+            {
+                Get<TextBox>(dialog, "mail_txt").Text = "hana@example.com";
+                Get<TextBox>(dialog, "pass_txt").Text = "secret2";
+                Click(dialog, "save_btn_Click");
+            });
+            Action<Form> setting = dialog =>
+            {
+                CheckBox check = Get<CheckBox>(dialog, "setting_chk");
+                check.Checked = !check.Checked;
+                Click(dialog, "save_btn_Click");
+            };
+            Assert.Equal(new[] { "SettingForm" }, WithDialogs(() => Click(form, "コンテンツ設定ToolStripMenuItem_Click"), setting));
+            Assert.Equal(new[] { "SoundForm" }, WithDialogs(() => Click(form, "音設定ToolStripMenuItem_Click"), setting));
 
-            Assert.NotSame(config, loaded);
-            Assert.Equal("user@example.com", loaded.id);
+            form.Size = new System.Drawing.Size(640, 480);
+            form.Location = new System.Drawing.Point(30, 40);
+            Call(form, "Form1_FormClosing", form, new FormClosingEventArgs(CloseReason.UserClosing, false));
+            form.Dispose();
+
+            Config loaded = FreshConfig();
+            Assert.Equal("hana@example.com", loaded.id);
+            Assert.Equal("secret2", loaded.pass);
             Assert.Equal("0", loaded.cdisp_flg);
-            Assert.Equal("800", loaded.window_width);
+            Assert.Equal("0", loaded.sound_flg);
+            Assert.Equal(new[] { "640", "480", "30", "40" }, new[] { loaded.window_width, loaded.window_height, loaded.window_x, loaded.window_y });
             loaded.cdisp_flg = "1";
+            loaded.sound_flg = "1";
             loaded.Save();
         }
 
@@ -78,28 +267,12 @@ namespace Tests
             SetField(form, "keyword_dir", "cat");
 
             string listed = null;
-            var timer = new Timer { Interval = 200 };
-            timer.Tick += delegate
+            WithDialogs(() => Click(form, "button10_Click"), dialog =>
             {
-                foreach (Form open in Application.OpenForms)
-                {
-                    var dialog = open as SettingForm3;
-                    if (dialog != null && listed == null)
-                    {
-                        var list = (ListBox)dialog.Controls[0];
-                        listed = string.Join(",", new[] { (string)list.Items[0], (string)list.Items[1] });
-                        BeginInvokeSave(dialog);
-                    }
-                    else if (dialog == null && open != form)
-                    {
-                        open.Close();
-                        return;
-                    }
-                }
-            };
-            timer.Start();
-            form.GetType().GetMethod("button10_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, EventArgs.Empty });
-            timer.Stop();
+                ListBox list = Get<ListBox>(dialog, "file_list");
+                listed = string.Join(",", new[] { (string)list.Items[0], (string)list.Items[1] });
+                Click(dialog, "save_btn_Click");
+            });
             form.Dispose();
 
             Assert.Equal("201.html,202.html", listed);
@@ -109,16 +282,6 @@ namespace Tests
             Assert.Contains("First", first);
             Assert.Contains("Second", File.ReadAllText(Path.Combine(saved, "202.html"), Encoding.GetEncoding(932)));
             Assert.False(Directory.Exists("temp"));
-        }
-
-        static void BeginInvokeSave(SettingForm3 dialog)
-        {
-            var save = dialog.GetType().GetMethod("save_btn_Click", BindingFlags.NonPublic | BindingFlags.Instance);
-            dialog.BeginInvoke((MethodInvoker)delegate
-            {
-                save.Invoke(dialog, new object[] { dialog, EventArgs.Empty });
-                dialog.Close();
-            });
         }
     }
 }
