@@ -2,7 +2,10 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using NicoNico.API;
 using NicoNico.API.Request;
 using StandIn;
@@ -44,6 +47,20 @@ namespace Tests
         public NicoServiceTests(StandInFixture fixture)
         {
             _fixture = fixture;
+        }
+
+        // A server for one connection, answered as the test says, where the stand-in answers
+        // every request in full.
+        static WebProxy OneConnection(Action<Socket> answer)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            new Thread(() =>
+            {
+                using (Socket socket = listener.AcceptSocket()) answer(socket);
+                listener.Stop();
+            }) { IsBackground = true }.Start();
+            return new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
         }
 
         [Fact]
@@ -100,6 +117,7 @@ namespace Tests
             Assert.Equal(new TimeSpan(0, 5, 19), thumb.Length);
             Assert.Equal(new[] { "sample", "test" }, thumb.Tags);
             Assert.Equal(4, thumb.CommentNum);
+            Assert.Equal(new TimeSpan(1, 2, 5), service.ThumbnailInfo("sm11").Length);
 
             string html = service.ThumbnailHtml("sm10");
             Assert.Contains("<a href=\"http://www.nicovideo.jp/watch/sm10\">Second Video</a>", html);
@@ -107,12 +125,28 @@ namespace Tests
         }
 
         [Fact]
-        public void UnknownVideoIdFails()
+        public void UnknownVideoIdFailsAndTheServiceGoesOn()
         {
-            // A blocking call that throws leaves its request registered, so each failing call
-            // gets a service of its own.
-            Assert.ThrowsAny<Exception>(() => _fixture.Service().ThumbnailInfo("sm0"));
-            Assert.Throws<WebException>(() => _fixture.Service().ThumbnailHtml("sm0")).Response.Close();
+            NicoService service = _fixture.Service();
+            Assert.ThrowsAny<Exception>(() => service.ThumbnailInfo("sm0"));
+            Assert.Throws<WebException>(() => service.ThumbnailHtml("sm0")).Response.Close();
+            Assert.Equal("Sample Video", service.ThumbnailInfo("sm9").Title);
+        }
+
+        [Fact]
+        public void CancelledCallLeavesTheServiceUsable()
+        {
+            NicoService service = _fixture.Service();
+            var accepted = new ManualResetEvent(false);
+            service.WebProxy = OneConnection(socket => { accepted.Set(); Thread.Sleep(10000); });
+            var call = new Thread(() => service.ThumbnailInfo("sm9"));
+            call.Start();
+            Assert.True(accepted.WaitOne(10000));
+            service.CancelAsync(0);
+            Assert.True(call.Join(10000));
+
+            service.WebProxy = _fixture.Service().WebProxy;
+            Assert.Equal("Sample Video", service.ThumbnailInfo("sm9").Title);
         }
 
         [Fact]
@@ -144,7 +178,14 @@ namespace Tests
 
             Assert.Throws<WebException>(() => _fixture.LoggedIn().DownloadFile(info.FileUrl, path)).Response.Close();
 
-            DownloadCookieResponse cookie = service.DownloadCookie("http://www.nicovideo.jp/watch/sm10");
+            // Each call closes its response, so repeated calls keep a connection to the host free.
+            Task<DownloadCookieResponse> watched = Task.Run(() =>
+            {
+                for (int i = 0; i < 2; i++) service.DownloadCookie("http://www.nicovideo.jp/watch/sm10");
+                return service.DownloadCookie("http://www.nicovideo.jp/watch/sm10");
+            });
+            Assert.True(watched.Wait(20000));
+            DownloadCookieResponse cookie = watched.Result;
             Assert.StartsWith("sm10%3A", cookie.Cookies.GetCookies(new Uri("http://www.nicovideo.jp/"))["nicohistory"].Value);
 
             DownloadFileResponse file = service.DownloadFile(info.FileUrl, path);
@@ -185,6 +226,28 @@ namespace Tests
             Assert.True(signal.WaitOne(20000));
             Assert.True(done.Cancelled);
             Assert.True(new FileInfo(path).Length < 300000);
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void DownloadFileFailsWhenTheConnectionIsLostOnTheWay()
+        {
+            NicoService service = _fixture.Service();
+            service.WebProxy = OneConnection(socket =>
+            {
+                var request = new StringBuilder();
+                var buffer = new byte[4096];
+                while (!request.ToString().Contains("\r\n\r\n"))
+                    request.Append(Encoding.ASCII.GetString(buffer, 0, socket.Receive(buffer)));
+                socket.Send(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 100000\r\n\r\n"));
+                socket.Send(new byte[1000]);
+                // Closed with a reset once the client reads the body.
+                Thread.Sleep(500);
+                socket.LingerState = new LingerOption(true, 0);
+            });
+            string path = Path.GetTempFileName();
+            Task download = Task.Run(() => service.DownloadFile("http://smile-com00.nicovideo.jp/smile?v=sm9", path));
+            Assert.IsType<WebException>(Assert.Throws<AggregateException>(() => download.Wait(20000)).InnerException);
             File.Delete(path);
         }
 

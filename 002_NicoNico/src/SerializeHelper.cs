@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Xml.Serialization;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO.Compression;
 
@@ -193,8 +194,9 @@ namespace NicoNico
         /// <param name="type">オブジェクトの型（typeof(ファイル名型)）</param>
         internal static object BinaryDeserialize(byte[] source, Type type)
         {
+            // The binder lets the formatter build only type and the types it is made of.
             using (var ms = DecompressBinary(source))
-            { return new BinaryFormatter().Deserialize(ms); }
+            { return new BinaryFormatter { Binder = new TypeBinder(type) }.Deserialize(ms); }
         }
 
         /// <summary>
@@ -211,6 +213,36 @@ namespace NicoNico
         #endregion バイナリ
 
         #region インターナル
+
+        /// <summary>
+        /// Binds only the expected type, this program's own types, primitive types, strings, and
+        /// arrays and System.Collections.Generic types of these; any other type is refused.
+        /// </summary>
+        private sealed class TypeBinder : SerializationBinder
+        {
+            private readonly Type _type;
+
+            internal TypeBinder(Type type)
+            {
+                _type = type;
+            }
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type found = Type.GetType(typeName + ", " + assemblyName);
+                if (found == null || !Allowed(found))
+                    throw new SerializationException(typeName + " is not allowed here.");
+                return found;
+            }
+
+            private bool Allowed(Type type)
+            {
+                if (type.IsArray) return Allowed(type.GetElementType());
+                if (type.IsGenericType && type.Namespace == "System.Collections.Generic")
+                    return Array.TrueForAll(type.GetGenericArguments(), Allowed);
+                return type == _type || type.Assembly == typeof(SerializeHelper).Assembly || type.IsPrimitive || type == typeof(string);
+            }
+        }
 
         /// <summary>
         /// Reads until Read returns 0; the returned stream is rewound to position 0 and must be

@@ -187,7 +187,7 @@ namespace StandIn
                 case "app-host.example/":
                     return Text("<html><body></body></html>");
                 case SecureHost + "/secure/":
-                    return Login(last, query);
+                    return Login(last, HttpUtility.ParseQueryString(body));
                 case "www.nicovideo.jp/api/getflv/":
                     if (video == null) return Text("error=invalid_v1&done=true", "text/plain");
                     if (user == null) return Text("closed=1&done=true", "text/plain");
@@ -219,10 +219,11 @@ namespace StandIn
             return new Reply { Status = 404 };
         }
 
-        Reply Login(string page, System.Collections.Specialized.NameValueCollection query)
+        // The login takes the mail address and password from the POSTed form, not from the URL.
+        Reply Login(string page, System.Collections.Specialized.NameValueCollection form)
         {
-            if (page != "login") return Text("<html><body><form action=\"login\"><input id=\"mail\"><input id=\"password\" type=\"password\"></form></body></html>");
-            Account account = _accounts.FirstOrDefault(a => a.Mail == query["mail"] && a.Password == query["password"]);
+            if (page != "login") return Text("<html><body><form action=\"login\" method=\"post\"><input id=\"mail\"><input id=\"password\" type=\"password\"></form></body></html>");
+            Account account = _accounts.FirstOrDefault(a => a.Mail == form["mail"] && a.Password == form["password"]);
             Reply reply = Text("");
             if (account == null)
             {

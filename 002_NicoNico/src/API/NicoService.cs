@@ -93,9 +93,8 @@ namespace NicoNico.API
             LoginRequest req = new LoginRequest(0, _sessionInfo);
             // The request stays registered only while the blocking call is in progress.
             AddAsyncOperation(req);
-            bool result = req.GetResponse(mail, password);
-            RemoveAsyncOperation(req);
-            return result;
+            try { return req.GetResponse(mail, password); }
+            finally { RemoveAsyncOperation(req); }
         }
 
         public int LoginAsync(string mail, string password)
@@ -106,7 +105,6 @@ namespace NicoNico.API
             LoginRequest req = new LoginRequest(taskId, _sessionInfo, OnAsyncCompleted);
             AddAsyncOperation(req);
             req.BeginGetResponse(mail, password, LoginCompleted);
-            RemoveAsyncOperation(req);
             return taskId;
         }
 
@@ -116,9 +114,8 @@ namespace NicoNico.API
             int taskId = 0;
             VideoInfoRequest req = new VideoInfoRequest(taskId, _sessionInfo);
             AddAsyncOperation(req);
-            VideoInfoResponse result = req.GetResponse(videoId);
-            RemoveAsyncOperation(req);
-            return result;
+            try { return req.GetResponse(videoId); }
+            finally { RemoveAsyncOperation(req); }
         }
 
         public int VideoInfoAsync(string videoId)
@@ -138,9 +135,8 @@ namespace NicoNico.API
         {
             ThumbnailInfoRequest req = new ThumbnailInfoRequest(0, _sessionInfo);
             AddAsyncOperation(req);
-            ThumbnailInfoResponse result = req.GetResponse(videoId);
-            RemoveAsyncOperation(req);
-            return result;
+            try { return req.GetResponse(videoId); }
+            finally { RemoveAsyncOperation(req); }
         }
 
         public int ThumbnailInfoAsync(string videoId)
@@ -157,9 +153,8 @@ namespace NicoNico.API
         {
             ThumbnailHtmlRequest req = new ThumbnailHtmlRequest(0, _sessionInfo);
             AddAsyncOperation(req);
-            string result = req.GetResponse(videoId);
-            RemoveAsyncOperation(req);
-            return result;
+            try { return req.GetResponse(videoId); }
+            finally { RemoveAsyncOperation(req); }
         }
 
         public int ThumbnailHtmlAsync(string videoId)
@@ -177,9 +172,8 @@ namespace NicoNico.API
         {
             GetCommentRequest req = new GetCommentRequest(0, _sessionInfo);
             AddAsyncOperation(req);
-            GetCommentResponse result = req.GetResponse(videoInfo, when, resFrom);
-            RemoveAsyncOperation(req);
-            return result;
+            try { return req.GetResponse(videoInfo, when, resFrom); }
+            finally { RemoveAsyncOperation(req); }
         }
         
         public int GetCommentAsync(VideoInfoResponse videoInfo, long when, int resFrom)
@@ -196,9 +190,8 @@ namespace NicoNico.API
         {
             DownloadCookieRequest req = new DownloadCookieRequest(0, _sessionInfo);
             AddAsyncOperation(req);
-            DownloadCookieResponse result = req.GetResponse(url);
-            RemoveAsyncOperation(req);
-            return result;
+            try { return req.GetResponse(url); }
+            finally { RemoveAsyncOperation(req); }
         }
 
         public int DownloadCookieAsync(string url)
@@ -216,9 +209,8 @@ namespace NicoNico.API
         {
             DownloadFileRequest req = new DownloadFileRequest(0, _sessionInfo);
             AddAsyncOperation(req);
-            DownloadFileResponse result = req.GetResponse(url, path);
-            RemoveAsyncOperation(req);
-            return result;
+            try { return req.GetResponse(url, path); }
+            finally { RemoveAsyncOperation(req); }
         }
 
         public int DownloadFileAsync(string url, string path, int interval)

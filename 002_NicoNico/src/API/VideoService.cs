@@ -133,8 +133,8 @@ namespace NicoNico.API
 			NicoNico.API.Request.AsyncHttpRequest sender,
 			AsyncCompletedEventArgs args)
 		{
-			// Runs when a request reports completion; cancelled tasks are left in the table by
-			// RemoveAsyncOperation.
+			// Runs when a request reports completion, cancelled or not, and takes it out of the
+			// table.
 			RemoveAsyncOperation(sender);
 		}
 
@@ -187,14 +187,10 @@ namespace NicoNico.API
 		protected void RemoveAsyncOperation(
 			AsyncHttpRequest task)
 		{
-			// A cancelled task stays registered, so a later CancelAsync with its id still finds
-			// it.
-			if (!task.Cancelled)
+			// A cancelled task is removed as well; a later CancelAsync with its id does nothing.
+			lock (_userStateToLifetime.SyncRoot)
 			{
-				lock (_userStateToLifetime.SyncRoot)
-				{
-					_userStateToLifetime.Remove(task.TaskId);
-				}
+				_userStateToLifetime.Remove(task.TaskId);
 			}
 		}
 

@@ -298,9 +298,9 @@ namespace NicoNico.API.Request
 				}
 				else
 				{
-					// A value that itself holds '=' keeps everything after the first key, e.g.
-					// "k=a=b" stores "=a=b" with the leading '=' included.
-					dic.Add(each[0], HttpUtility.UrlDecode(value.Substring(each[0].Length)));
+					// A value that itself holds '=' keeps everything after the first '=', e.g.
+					// "k=a=b" stores "a=b".
+					dic.Add(each[0], HttpUtility.UrlDecode(value.Substring(each[0].Length + 1)));
 				}
 			}
 			return dic;

@@ -155,7 +155,8 @@ namespace NicoNico.API.Request
                 var response = (HttpWebResponse)(request.EndGetResponse(httpResult));
                 _stream = response.GetResponseStream();
                 // FileMode.Create truncates any existing file at path.
-                _file = new FileStream(path, FileMode.Create, FileAccess.Write);
+                try { _file = new FileStream(path, FileMode.Create, FileAccess.Write); }
+                catch { _stream.Close(); throw; }
                 _buffer = new byte[1024];
 
                 // ContentLength is -1 when the server sends no length, so Size can be negative.
@@ -167,12 +168,16 @@ namespace NicoNico.API.Request
                 {
                     // Waitに登録
                     _downloadWait = resetWait;
-                    _stream.BeginRead(_buffer, 0, _buffer.Length, this.ReadStream, null);
+                    try { _stream.BeginRead(_buffer, 0, _buffer.Length, this.ReadStream, null); }
+                    catch { _stream.Close(); _file.Close(); throw; }
                     // Blocks with no timeout until ReadStream sets the event; the using disposes
                     // it only after that.
                     _downloadWait.WaitOne(-1, false);
                 }
+                // A read or write error that ReadStream caught fails the download here.
+                if (_exception != null) throw _exception;
             }
+            else request.Abort();
         }
         protected void ReadStream(IAsyncResult asyncResult)
         {
@@ -180,46 +185,53 @@ namespace NicoNico.API.Request
             // between chunks.
             var waitTask = WaitHandle.WaitAny(new WaitHandle[] { _waitHandle, asyncResult.AsyncWaitHandle });
 
-            if (!this._canceled)
+            try
             {
-                // A return of 0 means end of stream and ends the read chain below.
-                int size = _stream.EndRead(asyncResult);
-
-                // ファイルに書込みし、情報取得
-                if (size > 0)
+                if (!this._canceled)
                 {
-                    lock (_syncObject)
-                        _dataSet.Download += size;
+                    // A return of 0 means end of stream and ends the read chain below.
+                    int size = _stream.EndRead(asyncResult);
 
-                    _file.Write(_buffer, 0, size);
-                }
-
-                // 進捗の設定
-                if (this.DownloadFileProgress != null && (size == 0 || _watch.ElapsedMilliseconds - this._lastTime > this._interval))
-                {
-                    lock (this._syncObject)
+                    // ファイルに書込みし、情報取得
+                    if (size > 0)
                     {
-                        var response = new DownloadFileResponse(this._dataSet);
-                        // Invoked on the I/O thread while holding _syncObject; a handler that
-                        // waits on another lock-taking call can deadlock.
-                        this.DownloadFileProgress(this, new DownloadFileCompletedEventArgs(response, null, false, this._taskId));
-                        _lastTime = _watch.ElapsedMilliseconds;
+                        lock (_syncObject)
+                            _dataSet.Download += size;
+
+                        _file.Write(_buffer, 0, size);
+                    }
+
+                    // 進捗の設定
+                    if (this.DownloadFileProgress != null && (size == 0 || _watch.ElapsedMilliseconds - this._lastTime > this._interval))
+                    {
+                        lock (this._syncObject)
+                        {
+                            var response = new DownloadFileResponse(this._dataSet);
+                            // Invoked on the I/O thread while holding _syncObject; a handler that
+                            // waits on another lock-taking call can deadlock.
+                            this.DownloadFileProgress(this, new DownloadFileCompletedEventArgs(response, null, false, this._taskId));
+                            _lastTime = _watch.ElapsedMilliseconds;
+                        }
+                    }
+
+                    // 続行
+                    if (size > 0)
+                    {
+                        // Each completed read starts the next one, forming a chain that ends on 0
+                        // bytes or cancel.
+                        _stream.BeginRead(_buffer, 0, _buffer.Length, this.ReadStream, null);
+                        return;
                     }
                 }
-
-                // 続行
-                if (size > 0)
-                {
-                    // Each completed read starts the next one, forming a chain that ends on 0
-                    // bytes or cancel.
-                    _stream.BeginRead(_buffer, 0, _buffer.Length, this.ReadStream, null);
-                    return;
-                }
+            }
+            catch (Exception ex)
+            {
+                this._exception = ex;
             }
 
-            // Reached on end of stream or cancel; closes both streams and then wakes the waiting
-            // worker. The read's wait handle is left open: a finished read may be a shared, cached
-            // task (Mono), whose handle later reads still wait on.
+            // Reached on end of stream, cancel or a read or write error; closes both streams and
+            // then wakes the waiting worker. The read's wait handle is left open: a finished read
+            // may be a shared, cached task (Mono), whose handle later reads still wait on.
             _watch.Stop();
             _stream.Close();
             _file.Close();

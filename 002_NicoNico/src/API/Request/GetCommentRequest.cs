@@ -166,7 +166,9 @@ namespace NicoNico.API.Request
 			// previous value.
 			WaitHandle.WaitAny(new WaitHandle[] { _waitHandle, ar.AsyncWaitHandle });
 
-			ar.AsyncWaitHandle.Close();
+			// Closed only once set: a cancelled request still sets it when it ends, and Mono fails
+			// on a closed handle there.
+			if (ar.AsyncWaitHandle.WaitOne(0)) ar.AsyncWaitHandle.Close();
 
 			// 既に処理を終了しているか確認
 			if (ar.IsCompleted)
@@ -174,6 +176,7 @@ namespace NicoNico.API.Request
 				HttpWebResponse webRes = (HttpWebResponse)req.EndGetResponse(ar);
 				_dataSet.Comment = GetResponseText(webRes);
 			}
+			else req.Abort();
 		}
 
 		#endregion

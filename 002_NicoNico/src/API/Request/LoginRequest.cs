@@ -77,12 +77,15 @@ namespace NicoNico.API.Request
             _dataSet.MailAddress = mail;
             _dataSet.Password = password;
 
-            string url = CreateLoginRequest(mail, password);
-            HttpWebRequest req = CreateHttpGetRequest(url, "http://www.nicovideo.jp/");
+            // The mail address and password go in the POST body, not in the URL.
+            string param = CreateLoginRequest(mail, password);
+            HttpWebRequest req = CreateHttpPostRequest("https://secure.nicovideo.jp/secure/login", "http://www.nicovideo.jp/", param);
 
             IAsyncResult result = req.BeginGetResponse(null, req);
             WaitHandle.WaitAny(new WaitHandle[] { _waitHandle, result.AsyncWaitHandle }, Timeout.Infinite, false);
-            result.AsyncWaitHandle.Close();
+            // Closed only once set: a cancelled request still sets it when it ends, and Mono fails
+            // on a closed handle there.
+            if (result.AsyncWaitHandle.WaitOne(0)) result.AsyncWaitHandle.Close();
 
             if (result.IsCompleted)
             {
@@ -92,6 +95,7 @@ namespace NicoNico.API.Request
                     _dataSet.UserId = res.Headers["x-niconico-id"];
                 }
             }
+            else req.Abort();
         }
 
         public string CreateLoginRequest(string mail, string password)
@@ -100,7 +104,7 @@ namespace NicoNico.API.Request
             parameters.Add("site", "niconico");
             parameters.Add("mail", mail);
             parameters.Add("password", password);
-            return "https://secure.nicovideo.jp/secure/login?" + CreateUrlValues(parameters);
+            return CreateUrlValues(parameters);
         }
     }
 }

@@ -156,7 +156,9 @@ namespace NicoNico.API.Request
 			// Returns when either the response arrives or Cancel signals the handle.
 			WaitHandle.WaitAny(new WaitHandle[] { _waitHandle, ar.AsyncWaitHandle });
 
-			ar.AsyncWaitHandle.Close();
+			// Closed only once set: a cancelled request still sets it when it ends, and Mono fails
+			// on a closed handle there.
+			if (ar.AsyncWaitHandle.WaitOne(0)) ar.AsyncWaitHandle.Close();
 
 			// 既に処理を終了しているか確認
 			if (ar.IsCompleted)
@@ -164,6 +166,7 @@ namespace NicoNico.API.Request
 				HttpWebResponse webRes = (HttpWebResponse)req.EndGetResponse(ar);
 				_dataSet = GetThumbnailInfoResult(webRes);
 			}
+			else req.Abort();
 		}
 
 		#endregion
@@ -180,10 +183,9 @@ namespace NicoNico.API.Request
 			// Only the first thumb element is used; an empty array throws here.
 			dataSet = res.Thumb[0];
 
-			// Parsing as "m:s" and subtracting "0:0" turns "3:25" into a TimeSpan of 3 min 25 s.
-			// Minutes above 59 fail to parse.
-			dataSet.Length = DateTime.ParseExact(
-				dataSet._Length, "m:s", null) - DateTime.ParseExact("0:0", "m:s", null);
+			// "m:s" gives minutes and seconds: "3:25" is 3 min 25 s, and "65:02" is 1 h 5 min 2 s.
+			String[] length = dataSet._Length.Split(':');
+			dataSet.Length = new TimeSpan(0, Int32.Parse(length[0]), Int32.Parse(length[1]));
 
 			dataSet.Tags = new List<String>(dataSet._Tags.Length);
 			for (Int32 i = 0; i < dataSet._Tags.Length; i++)

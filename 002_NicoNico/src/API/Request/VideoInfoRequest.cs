@@ -81,7 +81,9 @@ namespace NicoNico.API.Request
 
             IAsyncResult result = req.BeginGetResponse(null, req);
             WaitHandle.WaitAny(new WaitHandle[] { _waitHandle, result.AsyncWaitHandle }, Timeout.Infinite, false);
-            result.AsyncWaitHandle.Close();
+            // Closed only once set: a cancelled request still sets it when it ends, and Mono fails
+            // on a closed handle there.
+            if (result.AsyncWaitHandle.WaitOne(0)) result.AsyncWaitHandle.Close();
 
             if (result.IsCompleted)
             {
@@ -89,6 +91,7 @@ namespace NicoNico.API.Request
                 string text = GetResponseText(res);
                 _dataSet.ReadHeader(ParseUrlValues(text));
             }
+            else req.Abort();
         }
     }
 }
