@@ -55,6 +55,17 @@ namespace Tests
         }
 
         [Fact]
+        public void RemovingAnInnerKeyLeavesTheOtherEntriesAsTheyWere()
+        {
+            var dictionary = new OrderedDictionary<string, string>();
+            foreach (string key in new[] { "d", "b", "f", "a", "c", "e", "g" }) dictionary.Add(key, "v" + key);
+            Assert.True(dictionary.Remove("d"));
+            dictionary["c"] = "new";
+            Assert.Equal(new[] { "vb", "vf", "va", "new", "ve", "vg" }, dictionary.Values);
+            Assert.Equal(new[] { "a", "b", "c", "e", "f", "g" }, dictionary.KeyOrderedKeys);
+        }
+
+        [Fact]
         public void EnumeratorsThrowAfterAChange()
         {
             var tree = new RedBlackTree<int, int> { { 1, 1 }, { 2, 2 } };
@@ -69,6 +80,22 @@ namespace Tests
             var ordered = dictionary.GetEnumerator();
             dictionary.Remove(1);
             Assert.Throws<InvalidOperationException>(() => ordered.MoveNext());
+        }
+
+        [Fact]
+        public void RemoveInsideForeachThenBreakEndsTheLoopQuietly()
+        {
+            var tree = new RedBlackTree<int, int> { { 1, 1 }, { 2, 2 }, { 3, 3 } };
+            foreach (var pair in tree) { tree.Remove(pair.Key); break; }
+            foreach (int key in tree.Keys) { tree.Remove(key); break; }
+            foreach (int value in tree.Values) { tree.Remove(value); break; }
+            Assert.Empty(tree);
+
+            var dictionary = new OrderedDictionary<int, int> { { 1, 1 }, { 2, 2 }, { 3, 3 } };
+            foreach (var pair in dictionary) { dictionary.Remove(pair.Key); break; }
+            foreach (int key in dictionary.Keys) { dictionary.Remove(key); break; }
+            foreach (int value in dictionary.Values) { dictionary.Remove(value); break; }
+            Assert.Empty(dictionary);
         }
 
         static OrderedDictionary<string, int> Sample()

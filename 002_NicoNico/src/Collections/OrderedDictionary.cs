@@ -602,7 +602,7 @@ namespace NicoNico.Collections {
 		}
 
 		bool System.Collections.Generic.ICollection<KeyValuePair<TKey, TValue>>.Remove(KeyValuePair<TKey, TValue> item) {
-			return Remove(item.Key);
+			return (this as System.Collections.Generic.ICollection<KeyValuePair<TKey, TValue>>).Contains(item) && Remove(item.Key);
 		}
 
 		void System.Collections.Generic.ICollection<KeyValuePair<TKey, TValue>>.CopyTo(KeyValuePair<TKey, TValue>[] array, int index) {
@@ -655,7 +655,9 @@ namespace NicoNico.Collections {
 			// Methods
 
 			public void Dispose() {
-				Reset();
+				// Cleared without Reset, which throws once the dictionary has changed.
+				_current = null;
+				_index = 0;
 				_list = null;
 				System.GC.SuppressFinalize(this);
 			}
@@ -948,7 +950,8 @@ namespace NicoNico.Collections {
 				// Methods
 
 				public void Dispose() {
-					Reset();
+					_current = default(TKey);
+					_index = 0;
 					_list = null;
 					System.GC.SuppressFinalize(this);
 				}
@@ -1168,7 +1171,8 @@ namespace NicoNico.Collections {
 				// Methods
 
 				public void Dispose() {
-					Reset();
+					_current = default(TValue);
+					_index = 0;
 					_list = null;
 					System.GC.SuppressFinalize(this);
 				}

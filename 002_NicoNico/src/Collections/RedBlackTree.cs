@@ -143,7 +143,9 @@ namespace NicoNico.Collections
 			/// </summary>
 			public void Dispose()
 			{
-				Reset();
+				// Cleared without Reset, which throws once the tree has changed.
+				_stack = null;
+				_current = null;
 
 				_tree = null;
 				GC.SuppressFinalize(this);
@@ -433,7 +435,8 @@ namespace NicoNico.Collections
 				/// </summary>
 				public void Dispose()
 				{
-					Reset();
+					_stack = null;
+					_current = null;
 
 					_tree = null;
 					GC.SuppressFinalize(this);
@@ -653,7 +656,8 @@ namespace NicoNico.Collections
 				/// </summary>
 				public void Dispose()
 				{
-					Reset();
+					_stack = null;
+					_current = null;
 
 					_tree = null;
 					GC.SuppressFinalize(this);
@@ -1179,15 +1183,27 @@ namespace NicoNico.Collections
 
 				//削除値と検索値
 				found.IsDeleted = true;
-				// The matched node keeps its place in the tree and takes the last visited node's
-				// key and value; that last node, which has at most one child, is the one actually
-				// unlinked. The IsDeleted flag therefore stays on a node that is still in the tree
-				// and now holds the copied entry.
-				found.Key = parent.Key;
-				found.Value = parent.Value;
 
 				//削除ノードの親が削除する方向の子に、削除する子と逆方向の子あるいは子がなければnull
 				node[node.Right == parent] = parent[parent.Left == null];
+
+				// The last visited node, which has at most one child, is unlinked above; when it is
+				// not the matched node, it then takes the matched node's place, links and colour,
+				// so every entry handed out by Add or Find keeps its own key and value.
+				if (parent != found)
+				{
+					RedBlackTreeNode link = head;
+					isRight = true;
+					while (link[isRight] != found)
+					{
+						link = link[isRight];
+						isRight = _keyComparer.Compare(link.Key, key) < 0;
+					}
+					parent.Left = found.Left;
+					parent.Right = found.Right;
+					parent.Color = found.Color;
+					link[isRight] = parent;
+				}
 			}
 
 			//検索値をルートを書き換える
@@ -1424,8 +1440,8 @@ namespace NicoNico.Collections
 
 		bool ICollection<KeyValuePair<TKey, TValue>>.Remove(KeyValuePair<TKey, TValue> item)
 		{
-			// Only the key is used; the value in the pair is not compared before removal.
-			return Remove(item.Key);
+			// The pair is removed only when Contains finds both its key and its value.
+			return (this as ICollection<KeyValuePair<TKey, TValue>>).Contains(item) && Remove(item.Key);
 		}
 
 		bool ICollection<KeyValuePair<TKey, TValue>>.Contains(KeyValuePair<TKey, TValue> item)
