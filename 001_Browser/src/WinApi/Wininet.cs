@@ -81,6 +81,9 @@ namespace WinApi
             ref Int32 lpdwNextCacheEntryInfoBufferSize// in/out
             );
 
+        [DllImport("wininet", SetLastError = true)]
+        public static extern bool FindCloseUrlCache(IntPtr hEnumHandle);
+
         [DllImport("wininet", EntryPoint = "DeleteUrlCacheEntryA", SetLastError = true, CharSet = CharSet.Auto, CallingConvention = CallingConvention.StdCall)]
         public static extern bool DeleteUrlCacheEntry(
                IntPtr lpszUrlName   // Url String(ansi) is hope 
@@ -154,7 +157,9 @@ namespace WinApi
                 }
             }
 
-            // The buffer and the enumeration handle are not released on return.
+            // path is a managed copy, so the buffer and the enumeration handle can be released.
+            Marshal.FreeHGlobal(buffer);
+            FindCloseUrlCache(enumHandle);
             return path;
         }
 
@@ -175,8 +180,10 @@ namespace WinApi
             if (size > 4096)
             {
                 cookieData.Capacity = (int)size;
-                Wininet.InternetGetCookie(url, null, cookieData, ref size);
+                result = Wininet.InternetGetCookie(url, null, cookieData, ref size);
             }
+            // A failed call, such as for a URL with no cookies, leaves only the spaces.
+            if (!result) return String.Empty;
 
             // Cookie pairs come back joined by ";"; they are returned joined by "," instead, e.g.
             // "a=1; b=2" becomes "a=1, b=2".

@@ -254,12 +254,18 @@ namespace WebBrowser {
         this.casel_btn.Enabled = false;
         this.IsSearch = false;
 
-        // Only the longer result marker is checked here, not the short form that DocumentCompleted
-        // tries first.
-        String start_pat1 = "<!--↓動画該当あり↓-->";
-        String end_pat1 = "<!--↑動画該当あり↑-->";
+        // The short result marker is tried first and the longer one after it, as DocumentCompleted
+        // does.
+        String start_pat1 = "<!--↓あり↓-->";
+        String end_pat1 = "<!--↑あり↑-->";
         int hit_num11 = html_base.IndexOf(start_pat1);
         int hit_num12 = html_base.IndexOf(end_pat1);
+        if( hit_num11 == -1 || hit_num12 == -1) {
+          start_pat1 = "<!--↓動画該当あり↓-->";
+          end_pat1 = "<!--↑動画該当あり↑-->";
+          hit_num11 = html_base.IndexOf(start_pat1);
+          hit_num12 = html_base.IndexOf(end_pat1);
+        }
 
         String start_pat2 = "<!--↓id有↓-->";
         String end_pat2 = "<!--↑id有↑-->";
@@ -290,6 +296,7 @@ namespace WebBrowser {
     private void button3_Click(object sender, System.EventArgs e) {
       this.sound.Play(206);
       this.IsSearch = true;
+      bool contents = this.btn_contents.Enabled;
 
       this.button1.Enabled = false;
       this.button2.Enabled = false;
@@ -305,9 +312,10 @@ namespace WebBrowser {
       this.casel_btn.Enabled = true;
 
       // As with GoForward, a false return means no load will follow, so the buttons are restored
-      // here.
+      // here, btn_contents to what it was, as the page stays the same.
       bool res = this.webBrowser1.GoBack();
       if(!res) {
+        this.btn_contents.Enabled = contents;
         this.button1.Enabled = true;
         this.button2.Enabled = true;
         this.button4.Enabled = true;
@@ -1337,7 +1345,7 @@ namespace WebBrowser {
       // バージョン情報ToolStripMenuItem1
       //
       this.バージョン情報ToolStripMenuItem1.Name = "バージョン情報ToolStripMenuItem1";
-      this.バージョン情報ToolStripMenuItem1.ShortcutKeys = System.Windows.Forms.Keys.F3;
+      this.バージョン情報ToolStripMenuItem1.ShortcutKeys = System.Windows.Forms.Keys.F4;
       this.バージョン情報ToolStripMenuItem1.Size = new System.Drawing.Size(157, 22);
       this.バージョン情報ToolStripMenuItem1.Text = "バージョン情報";
       this.バージョン情報ToolStripMenuItem1.Click += new System.EventHandler(this.バージョン情報ToolStripMenuItem1_Click);

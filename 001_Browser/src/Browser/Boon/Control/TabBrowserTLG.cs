@@ -415,6 +415,11 @@ namespace Browser.Boon.Control
 	InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface IHttpSecurity
 	{
+		// Inherited from IWindowForBindingUI, whose one method comes first in the vtable.
+		[PreserveSig()]
+		[return: MarshalAs(UnmanagedType.I4)]
+		int GetWindow([In] ref Guid rguidReason, out IntPtr phwnd);
+
 		[PreserveSig()]
 		[return: MarshalAs(UnmanagedType.I4)]
 		int OnSecurityProblem([In, MarshalAs(UnmanagedType.U4)] uint dwProblem);
@@ -452,10 +457,6 @@ namespace Browser.Boon.Control
 		[PreserveSig()]
 		[return: MarshalAs(UnmanagedType.I4)]
 		int ProfferService(ref Guid guidService, IServiceProviderForIISM psp, ref int cookie);
-
-		[PreserveSig()]
-		[return: MarshalAs(UnmanagedType.I4)]
-		int ProfferService(ref Guid guidService, IServiceProvider psp, ref int cookie);
 
 		[PreserveSig()]
 		[return: MarshalAs(UnmanagedType.I4)]
