@@ -186,6 +186,15 @@ namespace NicoNico.API.Request
 		}
 
 		/// <summary>
+		/// Closes the wait handle of a response only once it is set: a cancelled request still
+		/// sets it when it ends, and Mono fails on a closed handle there.
+		/// </summary>
+		protected static void CloseWaitHandle(IAsyncResult result)
+		{
+			if (result.AsyncWaitHandle.WaitOne(0)) result.AsyncWaitHandle.Close();
+		}
+
+		/// <summary>
 		/// Getリクエスト用の HttpWebRequest を生成します。
 		/// </summary>
 		/// <param name="url">目的のURL。</param>

@@ -83,9 +83,7 @@ namespace NicoNico.API.Request
 
             IAsyncResult result = req.BeginGetResponse(null, req);
             WaitHandle.WaitAny(new WaitHandle[] { _waitHandle, result.AsyncWaitHandle }, Timeout.Infinite, false);
-            // Closed only once set: a cancelled request still sets it when it ends, and Mono fails
-            // on a closed handle there.
-            if (result.AsyncWaitHandle.WaitOne(0)) result.AsyncWaitHandle.Close();
+            CloseWaitHandle(result);
 
             if (result.IsCompleted)
             {

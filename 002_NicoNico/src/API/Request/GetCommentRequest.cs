@@ -166,9 +166,7 @@ namespace NicoNico.API.Request
 			// previous value.
 			WaitHandle.WaitAny(new WaitHandle[] { _waitHandle, ar.AsyncWaitHandle });
 
-			// Closed only once set: a cancelled request still sets it when it ends, and Mono fails
-			// on a closed handle there.
-			if (ar.AsyncWaitHandle.WaitOne(0)) ar.AsyncWaitHandle.Close();
+			CloseWaitHandle(ar);
 
 			// 既に処理を終了しているか確認
 			if (ar.IsCompleted)

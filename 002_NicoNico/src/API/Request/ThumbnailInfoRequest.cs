@@ -156,9 +156,7 @@ namespace NicoNico.API.Request
 			// Returns when either the response arrives or Cancel signals the handle.
 			WaitHandle.WaitAny(new WaitHandle[] { _waitHandle, ar.AsyncWaitHandle });
 
-			// Closed only once set: a cancelled request still sets it when it ends, and Mono fails
-			// on a closed handle there.
-			if (ar.AsyncWaitHandle.WaitOne(0)) ar.AsyncWaitHandle.Close();
+			CloseWaitHandle(ar);
 
 			// 既に処理を終了しているか確認
 			if (ar.IsCompleted)
