@@ -17,7 +17,7 @@ namespace Tests
     {
         const BindingFlags Instance = BindingFlags.NonPublic | BindingFlags.Instance;
 
-        static readonly string[] Buttons = { "button1", "button2", "button4", "button5", "btn_ninki", "btn_come", "btn_sai", "btn_new", "btn_rireki", "lgn_btn" };
+        static readonly string[] Buttons = { "btn_search", "btn_clear", "btn_next", "btn_back", "btn_ninki", "btn_come", "btn_sai", "btn_new", "btn_rireki", "lgn_btn" };
 
         static FieldInfo Field(object target, string name)
         {
@@ -90,7 +90,7 @@ namespace Tests
         static void AssertButtons(Form1 form, bool enabled)
         {
             foreach (string name in Buttons) Assert.True(enabled == Get<Button>(form, name).Enabled, name);
-            Assert.Equal(!enabled, Get<Button>(form, "casel_btn").Enabled);
+            Assert.Equal(!enabled, Get<Button>(form, "cancel_btn").Enabled);
         }
 
         [Fact]
@@ -146,7 +146,7 @@ namespace Tests
             config.pass = "";
             Form1 form = new Form1();
 
-            var seen = WithDialogs(() => Click(form, "button2_Click_1"));
+            var seen = WithDialogs(() => Click(form, "lgn_btn_Click"));
             Assert.Equal(2, seen.Count);
             Assert.StartsWith("ログイン設定画面から", seen[0]);
             Assert.Equal("HomeForm", seen[1]);
@@ -154,12 +154,12 @@ namespace Tests
 
             config.id = "taro@example.com";
             config.pass = "secret1";
-            Assert.Empty(WithDialogs(() => Click(form, "button2_Click_1")));
+            Assert.Empty(WithDialogs(() => Click(form, "lgn_btn_Click")));
             Assert.Equal(2, Get<ProgressBar>(form, "progressBar1").Maximum);
             Assert.Equal("taro@example.com", Get<string>(form, "loginName"));
             AssertButtons(form, false);
 
-            Click(form, "casel_btn_Click");
+            Click(form, "cancel_btn_Click");
             AssertButtons(form, true);
             form.Dispose();
         }
@@ -171,16 +171,16 @@ namespace Tests
             TextBox keyword = Get<TextBox>(form, "keyword_txt");
             keyword.Text = "cat";
 
-            Assert.Equal(new[] { "ログインして下さい" }, WithDialogs(() => Click(form, "button1_Click")));
+            Assert.Equal(new[] { "ログインして下さい" }, WithDialogs(() => Click(form, "btn_search_Click")));
             AssertButtons(form, true);
 
             SetField(form, "html_base", "<a href=\"https://secure.nicovideo.jp/secure/logout\">ログアウト</a>");
             keyword.Text = "";
-            Assert.Equal(new[] { "キーワードを入力して下さい" }, WithDialogs(() => Click(form, "button1_Click")));
+            Assert.Equal(new[] { "キーワードを入力して下さい" }, WithDialogs(() => Click(form, "btn_search_Click")));
             AssertButtons(form, true);
 
             keyword.Text = "a\\b/c:d*e?f\"g<h>i|j";
-            Assert.Empty(WithDialogs(() => Click(form, "button1_Click")));
+            Assert.Empty(WithDialogs(() => Click(form, "btn_search_Click")));
             Assert.Equal("abcdefghij", Get<string>(form, "keyword_dir"));
             AssertButtons(form, false);
             form.Dispose();
@@ -196,7 +196,7 @@ namespace Tests
             config.sound_flg = "1";
             Form1 form = new Form1();
 
-            WithDialogs(() => Click(form, "バージョン情報ToolStripMenuItem_Click"), dialog =>
+            WithDialogs(() => Click(form, "ログイン設定ToolStripMenuItem_Click"), dialog =>
             {
                 Get<TextBox>(dialog, "mail_txt").Text = "hana@example.com";
                 Get<TextBox>(dialog, "pass_txt").Text = "secret2";
@@ -267,7 +267,7 @@ namespace Tests
             SetField(form, "keyword_dir", "cat");
 
             string listed = null;
-            WithDialogs(() => Click(form, "button10_Click"), dialog =>
+            WithDialogs(() => Click(form, "btn_contents_Click"), dialog =>
             {
                 ListBox list = Get<ListBox>(dialog, "file_list");
                 listed = string.Join(",", new[] { (string)list.Items[0], (string)list.Items[1] });

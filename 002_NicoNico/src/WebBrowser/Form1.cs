@@ -41,7 +41,7 @@ namespace WebBrowser {
       // Windows フォーム デザイナ サポートに必要です。;
       //
       InitializeComponent();
-      ControllResize();
+      ControlResize();
     }
 
     private bool IsCheck() {
@@ -99,20 +99,20 @@ namespace WebBrowser {
         // IsSearch is set by every navigation button. Controls are enabled again only here, once
         // the page has loaded.
         if(this.IsSearch) {
-          this.button1.Enabled = true;
-          this.button2.Enabled = true;
+          this.btn_search.Enabled = true;
+          this.btn_clear.Enabled = true;
           this.btn_contents.Enabled = true;
-          this.button4.Enabled = true;
-          this.button5.Enabled = true;
+          this.btn_next.Enabled = true;
+          this.btn_back.Enabled = true;
           this.btn_ninki.Enabled = true;
           this.btn_come.Enabled = true;
           this.btn_sai.Enabled = true;
           this.btn_new.Enabled = true;
           this.btn_rireki.Enabled = true;
           this.lgn_btn.Enabled = true;
-          this.casel_btn.Enabled = false;
+          this.cancel_btn.Enabled = false;
 
-          this.button1.Focus();
+          this.btn_search.Focus();
 
           this.IsSearch = false;
         }
@@ -126,7 +126,7 @@ namespace WebBrowser {
           // The stream length is cast to int, so pages over 2 GB would not fit in the buffer.
           byte[] buf = new byte[webBrowser1.DocumentStream.Length];
           webBrowser1.DocumentStream.Read(buf, 0, (int)webBrowser1.DocumentStream.Length);
-          fs.Write(buf, 0, (int)buf.Length);
+          fs.Write(buf, 0, buf.Length);
           fs.Close();
 
           html_base = "";
@@ -220,38 +220,38 @@ namespace WebBrowser {
 
     private bool IsSearch = false;
 
-    private void button4_Click(object sender, System.EventArgs e) {
+    private void btn_next_Click(object sender, System.EventArgs e) {
       this.sound.Play(207);
 
       this.IsSearch = true;
-      this.button1.Enabled = false;
-      this.button2.Enabled = false;
+      this.btn_search.Enabled = false;
+      this.btn_clear.Enabled = false;
       this.btn_contents.Enabled = false;
-      this.button4.Enabled = false;
-      this.button5.Enabled = false;
+      this.btn_next.Enabled = false;
+      this.btn_back.Enabled = false;
       this.btn_ninki.Enabled = false;
       this.btn_come.Enabled = false;
       this.btn_sai.Enabled = false;
       this.btn_new.Enabled = false;
       this.btn_rireki.Enabled = false;
       this.lgn_btn.Enabled = false;
-      this.casel_btn.Enabled = true;
+      this.cancel_btn.Enabled = true;
 
       // GoForward returns false when there is no forward page. No DocumentCompleted follows, so
       // the buttons are restored here and btn_contents is worked out again from the last page.
       bool res = this.webBrowser1.GoForward();
       if(!res) {
-        this.button1.Enabled = true;
-        this.button2.Enabled = true;
-        this.button4.Enabled = true;
-        this.button5.Enabled = true;
+        this.btn_search.Enabled = true;
+        this.btn_clear.Enabled = true;
+        this.btn_next.Enabled = true;
+        this.btn_back.Enabled = true;
         this.btn_ninki.Enabled = true;
         this.btn_come.Enabled = true;
         this.btn_sai.Enabled = true;
         this.btn_new.Enabled = true;
         this.btn_rireki.Enabled = true;
         this.lgn_btn.Enabled = true;
-        this.casel_btn.Enabled = false;
+        this.cancel_btn.Enabled = false;
         this.IsSearch = false;
 
         // The short result marker is tried first and the longer one after it, as DocumentCompleted
@@ -293,45 +293,45 @@ namespace WebBrowser {
       }
     }
 
-    private void button3_Click(object sender, System.EventArgs e) {
+    private void btn_back_Click(object sender, System.EventArgs e) {
       this.sound.Play(206);
       this.IsSearch = true;
       bool contents = this.btn_contents.Enabled;
 
-      this.button1.Enabled = false;
-      this.button2.Enabled = false;
+      this.btn_search.Enabled = false;
+      this.btn_clear.Enabled = false;
       this.btn_contents.Enabled = false;
-      this.button4.Enabled = false;
-      this.button5.Enabled = false;
+      this.btn_next.Enabled = false;
+      this.btn_back.Enabled = false;
       this.btn_ninki.Enabled = false;
       this.btn_come.Enabled = false;
       this.btn_sai.Enabled = false;
       this.btn_new.Enabled = false;
       this.btn_rireki.Enabled = false;
       this.lgn_btn.Enabled = false;
-      this.casel_btn.Enabled = true;
+      this.cancel_btn.Enabled = true;
 
       // As with GoForward, a false return means no load will follow, so the buttons are restored
       // here, btn_contents to what it was, as the page stays the same.
       bool res = this.webBrowser1.GoBack();
       if(!res) {
         this.btn_contents.Enabled = contents;
-        this.button1.Enabled = true;
-        this.button2.Enabled = true;
-        this.button4.Enabled = true;
-        this.button5.Enabled = true;
+        this.btn_search.Enabled = true;
+        this.btn_clear.Enabled = true;
+        this.btn_next.Enabled = true;
+        this.btn_back.Enabled = true;
         this.btn_ninki.Enabled = true;
         this.btn_come.Enabled = true;
         this.btn_sai.Enabled = true;
         this.btn_new.Enabled = true;
         this.btn_rireki.Enabled = true;
         this.lgn_btn.Enabled = true;
-        this.casel_btn.Enabled = false;
+        this.cancel_btn.Enabled = false;
         this.IsSearch = false;
       }
     }
 
-    private void 終了ToolStripMenuItem1_Click(object sender, System.EventArgs e) {
+    private void 終了ToolStripMenuItem_Click(object sender, System.EventArgs e) {
       System.Windows.Forms.Application.Exit();
     }
 
@@ -368,7 +368,7 @@ namespace WebBrowser {
       webBrowser1.ScriptErrorsSuppressed = true;
     }
 
-    private void button2_Click_1(object sender, System.EventArgs e) {
+    private void lgn_btn_Click(object sender, System.EventArgs e) {
       this.sound.Play(4);
 
       if("".Equals(config.id) || "".Equals(config.pass)) {
@@ -398,18 +398,18 @@ namespace WebBrowser {
     /// DocumentCompleted.
     /// </summary>
     private void autoWeb(string siteName, string loginName, string password) {
-      this.button1.Enabled = false;
-      this.button2.Enabled = false;
+      this.btn_search.Enabled = false;
+      this.btn_clear.Enabled = false;
       this.btn_contents.Enabled = false;
-      this.button4.Enabled = false;
-      this.button5.Enabled = false;
+      this.btn_next.Enabled = false;
+      this.btn_back.Enabled = false;
       this.btn_ninki.Enabled = false;
       this.btn_come.Enabled = false;
       this.btn_sai.Enabled = false;
       this.btn_new.Enabled = false;
       this.btn_rireki.Enabled = false;
       this.lgn_btn.Enabled = false;
-      this.casel_btn.Enabled = true;
+      this.cancel_btn.Enabled = true;
 
       this.RequestCount = 0;
       this.loginName = loginName;
@@ -487,18 +487,18 @@ namespace WebBrowser {
           this.IsLogin = false;
 
           this.lgn_btn.Enabled = true;
-          this.button1.Enabled = true;
-          this.button2.Enabled = true;
+          this.btn_search.Enabled = true;
+          this.btn_clear.Enabled = true;
           this.btn_contents.Enabled = true;
-          this.button4.Enabled = true;
-          this.button5.Enabled = true;
+          this.btn_next.Enabled = true;
+          this.btn_back.Enabled = true;
           this.btn_ninki.Enabled = true;
           this.btn_come.Enabled = true;
           this.btn_sai.Enabled = true;
           this.btn_new.Enabled = true;
           this.btn_rireki.Enabled = true;
           this.lgn_btn.Enabled = true;
-          this.casel_btn.Enabled = false;
+          this.cancel_btn.Enabled = false;
 
 
           this.keyword_txt.Focus();
@@ -514,18 +514,18 @@ namespace WebBrowser {
         this.progressBar1.Value = 0;
 
         this.lgn_btn.Enabled = true;
-        this.button1.Enabled = true;
-        this.button2.Enabled = true;
+        this.btn_search.Enabled = true;
+        this.btn_clear.Enabled = true;
         this.btn_contents.Enabled = true;
-        this.button4.Enabled = true;
-        this.button5.Enabled = true;
+        this.btn_next.Enabled = true;
+        this.btn_back.Enabled = true;
         this.btn_ninki.Enabled = true;
         this.btn_come.Enabled = true;
         this.btn_sai.Enabled = true;
         this.btn_new.Enabled = true;
         this.btn_rireki.Enabled = true;
         this.lgn_btn.Enabled = true;
-        this.casel_btn.Enabled = false;
+        this.cancel_btn.Enabled = false;
 
         this.keyword_txt.Focus();
         this.keyword_txt.SelectionLength = 0;
@@ -536,7 +536,7 @@ namespace WebBrowser {
     private void Form1_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e) {
     }
 
-    private void バージョン情報ToolStripMenuItem_Click(object sender, System.EventArgs e) {
+    private void ログイン設定ToolStripMenuItem_Click(object sender, System.EventArgs e) {
       HomeForm f = new HomeForm();
       f.StartPosition = FormStartPosition.CenterScreen;
       f.ShowDialog(this);
@@ -559,10 +559,10 @@ namespace WebBrowser {
     }
 
     private void splitContainer1_SplitterMoving(object sender, System.Windows.Forms.SplitterCancelEventArgs e) {
-      ControllResize();
+      ControlResize();
     }
 
-    private void バージョン情報ToolStripMenuItem2_Click(object sender, System.EventArgs e) {
+    private void ログイン設定ToolStripMenuItem2_Click(object sender, System.EventArgs e) {
       HomeForm f = new HomeForm();
       f.StartPosition = FormStartPosition.CenterScreen;
       f.ShowDialog(this);
@@ -571,7 +571,7 @@ namespace WebBrowser {
 
     /// <summary>
     /// The first new-window request after start-up is always cancelled. After that, new windows are
-    /// opened in this browser using the URL captured in BeforeNavigate.
+    /// opened in this browser using the URL captured in webBrowser1_BeforeNewWindow.
     /// </summary>
     private void WebBrowser1_NewWindow(object sender, CancelEventArgs e) {
       if(IsInit) {
@@ -588,7 +588,7 @@ namespace WebBrowser {
       }
     }
 
-    private void BeforeNavigate(object sender, EventArgs e) {
+    private void webBrowser1_BeforeNewWindow(object sender, EventArgs e) {
       try {
         // The event args are expected to be the extended navigating type. Any other type is
         // ignored in the catch.
@@ -603,7 +603,7 @@ namespace WebBrowser {
       }
     }
 
-    private void バージョン情報ToolStripMenuItem1_Click(object sender, System.EventArgs e) {
+    private void バージョン情報ToolStripMenuItem_Click(object sender, System.EventArgs e) {
       VersionForm f = new VersionForm();
       f.StartPosition = FormStartPosition.CenterScreen;
       f.setForm1(this);
@@ -612,10 +612,10 @@ namespace WebBrowser {
     }
 
     private void form1_Resize(object sender, System.EventArgs e) {
-      ControllResize();
+      ControlResize();
     }
 
-    private void ControllResize() {
+    private void ControlResize() {
       // Both browser and panel take the form size minus 32 wide and minus 127 (70 + 35 + 22) high.
       webBrowser1.Size = new System.Drawing.Size(Width - 32, Height - 70 - 35 - 22);
       panel1.Size = new System.Drawing.Size(Width - 32, Height - 70 - 35 - 22);
@@ -631,12 +631,12 @@ namespace WebBrowser {
     private void text_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e) {
       switch(e.KeyCode) {
       case System.Windows.Forms.Keys.Return: //押されたのがreturnキーならば
-        this.button1_Click(sender, e);
+        this.btn_search_Click(sender, e);
         break;
       }
     }
 
-    private void button1_Click(object sender, System.EventArgs e) {
+    private void btn_search_Click(object sender, System.EventArgs e) {
       sound.Play(0);
 
       // The login check looks only at the last loaded page for the logout link, so it depends on
@@ -685,46 +685,46 @@ namespace WebBrowser {
         this.webBrowser1.Focus();
 
         this.IsSearch = true;
-        this.button1.Enabled = false;
-        this.button2.Enabled = false;
+        this.btn_search.Enabled = false;
+        this.btn_clear.Enabled = false;
         this.btn_contents.Enabled = false;
-        this.button4.Enabled = false;
-        this.button5.Enabled = false;
+        this.btn_next.Enabled = false;
+        this.btn_back.Enabled = false;
         this.btn_ninki.Enabled = false;
         this.btn_come.Enabled = false;
         this.btn_sai.Enabled = false;
         this.btn_new.Enabled = false;
         this.btn_rireki.Enabled = false;
         this.lgn_btn.Enabled = false;
-        this.casel_btn.Enabled = true;
+        this.cancel_btn.Enabled = true;
 
         this.webBrowser1.Navigate(url);
 
       } catch(Exception err) {
-        this.button1.Enabled = true;
-        this.button2.Enabled = true;
+        this.btn_search.Enabled = true;
+        this.btn_clear.Enabled = true;
         this.btn_contents.Enabled = true;
-        this.button4.Enabled = true;
-        this.button5.Enabled = true;
+        this.btn_next.Enabled = true;
+        this.btn_back.Enabled = true;
         this.btn_ninki.Enabled = true;
         this.btn_come.Enabled = true;
         this.btn_sai.Enabled = true;
         this.btn_new.Enabled = true;
         this.btn_rireki.Enabled = true;
         this.lgn_btn.Enabled = true;
-        this.casel_btn.Enabled = false;
+        this.cancel_btn.Enabled = false;
 
         System.Windows.Forms.MessageBox.Show(err.Message, "エラー1");
       }
     }
 
-    private void button8_Click(object sender, System.EventArgs e) {
+    private void btn_clear_Click(object sender, System.EventArgs e) {
       this.sound.Play(32);
 
       keyword_txt.Text = "";
     }
 
-    private void button10_Click(object sender, System.EventArgs e) {
+    private void btn_contents_Click(object sender, System.EventArgs e) {
       this.sound.Play(30);
 
       this.createContents(1);
@@ -987,7 +987,7 @@ namespace WebBrowser {
                 // The file name is the page label followed by a two-digit running number: ctn "3"
                 // and cnt 7 give "307.html", and cnt 12 gives "312.html". From 100 entries on, the
                 // number simply grows longer.
-                filename = ctn + "";
+                filename = ctn;
                 if(cnt < 10) {
                   filename = filename + "0" + cnt + ".html";
                 } else {
@@ -1028,7 +1028,7 @@ namespace WebBrowser {
           }
         } else {
           // Reached when no layout markers are found. The temp folder cleanup below still runs.
-          this.button1.Focus();
+          this.btn_search.Focus();
           MessageBox.Show("作成できるコンテンツがありません。検索を行って下さい", "確認");
           return;
         }
@@ -1057,123 +1057,123 @@ namespace WebBrowser {
     /// Only enables the buttons again. A navigation in progress still finishes and fires
     /// DocumentCompleted.
     /// </summary>
-    private void casel_btn_Click(object sender, EventArgs e) {
+    private void cancel_btn_Click(object sender, EventArgs e) {
       this.sound.Play(33);
 
-      this.button1.Enabled = true;
-      this.button2.Enabled = true;
+      this.btn_search.Enabled = true;
+      this.btn_clear.Enabled = true;
       this.btn_contents.Enabled = true;
-      this.button4.Enabled = true;
-      this.button5.Enabled = true;
+      this.btn_next.Enabled = true;
+      this.btn_back.Enabled = true;
       this.btn_ninki.Enabled = true;
       this.btn_come.Enabled = true;
       this.btn_sai.Enabled = true;
       this.btn_new.Enabled = true;
       this.btn_rireki.Enabled = true;
       this.lgn_btn.Enabled = true;
-      this.casel_btn.Enabled = false;
+      this.cancel_btn.Enabled = false;
     }
 
-    private void button6_Click_1(object sender, EventArgs e) {
+    private void btn_ninki_Click(object sender, EventArgs e) {
       this.sound.Play(5);
 
       this.IsSearch = true;
-      this.button1.Enabled = false;
-      this.button2.Enabled = false;
+      this.btn_search.Enabled = false;
+      this.btn_clear.Enabled = false;
       this.btn_contents.Enabled = false;
-      this.button4.Enabled = false;
-      this.button5.Enabled = false;
+      this.btn_next.Enabled = false;
+      this.btn_back.Enabled = false;
       this.btn_ninki.Enabled = false;
       this.btn_come.Enabled = false;
       this.btn_sai.Enabled = false;
       this.btn_new.Enabled = false;
       this.btn_rireki.Enabled = false;
       this.lgn_btn.Enabled = false;
-      this.casel_btn.Enabled = true;
+      this.cancel_btn.Enabled = true;
 
       string url = "http://www.nicovideo.jp/ranking/mylist/daily/all";
       this.webBrowser1.Navigate(url);
     }
 
-    private void button3_Click_1(object sender, EventArgs e) {
+    private void btn_come_Click(object sender, EventArgs e) {
       this.sound.Play(1);
       this.IsSearch = true;
-      this.button1.Enabled = false;
-      this.button2.Enabled = false;
+      this.btn_search.Enabled = false;
+      this.btn_clear.Enabled = false;
       this.btn_contents.Enabled = false;
-      this.button4.Enabled = false;
-      this.button5.Enabled = false;
+      this.btn_next.Enabled = false;
+      this.btn_back.Enabled = false;
       this.btn_ninki.Enabled = false;
       this.btn_come.Enabled = false;
       this.btn_sai.Enabled = false;
       this.btn_new.Enabled = false;
       this.btn_rireki.Enabled = false;
       this.lgn_btn.Enabled = false;
-      this.casel_btn.Enabled = true;
+      this.cancel_btn.Enabled = true;
 
       string url = "http://www.nicovideo.jp/ranking/res/daily/all/";
       this.webBrowser1.Navigate(url);
     }
 
-    private void button7_Click(object sender, System.EventArgs e) {
+    private void btn_sai_Click(object sender, System.EventArgs e) {
       this.sound.Play(1);
 
       this.IsSearch = true;
-      this.button1.Enabled = false;
-      this.button2.Enabled = false;
+      this.btn_search.Enabled = false;
+      this.btn_clear.Enabled = false;
       this.btn_contents.Enabled = false;
-      this.button4.Enabled = false;
-      this.button5.Enabled = false;
+      this.btn_next.Enabled = false;
+      this.btn_back.Enabled = false;
       this.btn_ninki.Enabled = false;
       this.btn_come.Enabled = false;
       this.btn_sai.Enabled = false;
       this.btn_new.Enabled = false;
       this.btn_rireki.Enabled = false;
       this.lgn_btn.Enabled = false;
-      this.casel_btn.Enabled = true;
+      this.cancel_btn.Enabled = true;
 
       // The ranking buttons differ only in sound and in the fixed list URL they load.
       string url = "http://www.nicovideo.jp/ranking/view/daily/all/";
       this.webBrowser1.Navigate(url);
     }
 
-    private void button8_Click_1(object sender, EventArgs e) {
+    private void btn_new_Click(object sender, EventArgs e) {
       this.sound.Play(1);
 
       this.IsSearch = true;
-      this.button1.Enabled = false;
-      this.button2.Enabled = false;
+      this.btn_search.Enabled = false;
+      this.btn_clear.Enabled = false;
       this.btn_contents.Enabled = false;
-      this.button4.Enabled = false;
-      this.button5.Enabled = false;
+      this.btn_next.Enabled = false;
+      this.btn_back.Enabled = false;
       this.btn_ninki.Enabled = false;
       this.btn_come.Enabled = false;
       this.btn_sai.Enabled = false;
       this.btn_new.Enabled = false;
       this.btn_rireki.Enabled = false;
       this.lgn_btn.Enabled = false;
-      this.casel_btn.Enabled = true;
+      this.cancel_btn.Enabled = true;
 
       string url = "http://www.nicovideo.jp/newarrival";
       this.webBrowser1.Navigate(url);
     }
 
-    private void button9_Click(object sender, EventArgs e) {
+    private void btn_rireki_Click(object sender, EventArgs e) {
       this.sound.Play(1);
 
       this.IsSearch = true;
-      this.button1.Enabled = false;
-      this.button2.Enabled = false;
+      this.btn_search.Enabled = false;
+      this.btn_clear.Enabled = false;
       this.btn_contents.Enabled = false;
-      this.button4.Enabled = false;
-      this.button5.Enabled = false;
+      this.btn_next.Enabled = false;
+      this.btn_back.Enabled = false;
       this.btn_ninki.Enabled = false;
       this.btn_come.Enabled = false;
       this.btn_sai.Enabled = false;
       this.btn_new.Enabled = false;
       this.btn_rireki.Enabled = false;
       this.lgn_btn.Enabled = false;
-      this.casel_btn.Enabled = true;
+      this.cancel_btn.Enabled = true;
 
       string url = "http://www.nicovideo.jp/history";
       this.webBrowser1.Navigate(url);
@@ -1181,27 +1181,27 @@ namespace WebBrowser {
 
     private System.ComponentModel.IContainer components = null;
     public ExtendedWebBrowser webBrowser1;
-    private System.Windows.Forms.Button button5;
-    private System.Windows.Forms.Button button4;
+    private System.Windows.Forms.Button btn_back;
+    private System.Windows.Forms.Button btn_next;
     private System.Windows.Forms.MenuStrip menuStrip1;
-    private System.Windows.Forms.ToolStripMenuItem 設定ToolStripMenuItem;
-    private System.Windows.Forms.ToolStripMenuItem 終了ToolStripMenuItem1;
+    private System.Windows.Forms.ToolStripMenuItem ファイルToolStripMenuItem;
+    private System.Windows.Forms.ToolStripMenuItem 終了ToolStripMenuItem;
     private System.Windows.Forms.Button lgn_btn;
-    private System.Windows.Forms.ToolStripMenuItem ヘルプToolStripMenuItem;
-    private System.Windows.Forms.ToolStripMenuItem バージョン情報ToolStripMenuItem;
+    private System.Windows.Forms.ToolStripMenuItem 設定ToolStripMenuItem;
+    private System.Windows.Forms.ToolStripMenuItem ログイン設定ToolStripMenuItem;
     private System.Windows.Forms.ProgressBar progressBar1;
-    private System.Windows.Forms.ToolStripMenuItem ヘルプToolStripMenuItem1;
-    private System.Windows.Forms.ToolStripMenuItem バージョン情報ToolStripMenuItem1;
+    private System.Windows.Forms.ToolStripMenuItem その他ToolStripMenuItem;
+    private System.Windows.Forms.ToolStripMenuItem バージョン情報ToolStripMenuItem;
     private System.Windows.Forms.Panel panel1;
     private System.Windows.Forms.ToolStripMenuItem 音設定ToolStripMenuItem;
-    private System.Windows.Forms.Button button2;
+    private System.Windows.Forms.Button btn_clear;
     private System.Windows.Forms.Label label2;
     private System.Windows.Forms.TextBox keyword_txt;
     private System.Windows.Forms.Button btn_contents;
     private System.Windows.Forms.ToolStripMenuItem コンテンツ設定ToolStripMenuItem;
-    private System.Windows.Forms.Button button1;
+    private System.Windows.Forms.Button btn_search;
     private System.Windows.Forms.ComboBox comboBox1;
-    private System.Windows.Forms.Button casel_btn;
+    private System.Windows.Forms.Button cancel_btn;
     private System.Windows.Forms.Button btn_ninki;
     private System.Windows.Forms.Button btn_come;
     private System.Windows.Forms.Button btn_sai;
@@ -1218,28 +1218,28 @@ namespace WebBrowser {
 
     private void InitializeComponent() {
       System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Form1));
-      this.button5 = new System.Windows.Forms.Button();
-      this.button4 = new System.Windows.Forms.Button();
+      this.btn_back = new System.Windows.Forms.Button();
+      this.btn_next = new System.Windows.Forms.Button();
       this.menuStrip1 = new System.Windows.Forms.MenuStrip();
+      this.ファイルToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.終了ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
       this.設定ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-      this.終了ToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
-      this.ヘルプToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-      this.バージョン情報ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.ログイン設定ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
       this.コンテンツ設定ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
       this.音設定ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-      this.ヘルプToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
-      this.バージョン情報ToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
+      this.その他ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.バージョン情報ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
       this.lgn_btn = new System.Windows.Forms.Button();
       this.progressBar1 = new System.Windows.Forms.ProgressBar();
       this.panel1 = new System.Windows.Forms.Panel();
       this.webBrowser1 = new ExtendedWebBrowser();
-      this.button2 = new System.Windows.Forms.Button();
+      this.btn_clear = new System.Windows.Forms.Button();
       this.label2 = new System.Windows.Forms.Label();
       this.keyword_txt = new System.Windows.Forms.TextBox();
       this.btn_contents = new System.Windows.Forms.Button();
-      this.button1 = new System.Windows.Forms.Button();
+      this.btn_search = new System.Windows.Forms.Button();
       this.comboBox1 = new System.Windows.Forms.ComboBox();
-      this.casel_btn = new System.Windows.Forms.Button();
+      this.cancel_btn = new System.Windows.Forms.Button();
       this.btn_ninki = new System.Windows.Forms.Button();
       this.btn_come = new System.Windows.Forms.Button();
       this.btn_sai = new System.Windows.Forms.Button();
@@ -1250,73 +1250,73 @@ namespace WebBrowser {
       this.panel1.SuspendLayout();
       this.SuspendLayout();
       //
-      // button5
+      // btn_back
       //
-      this.button5.Font = new System.Drawing.Font("MS UI Gothic", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 128);
-      this.button5.Location = new System.Drawing.Point(626, 55);
-      this.button5.Name = "button5";
-      this.button5.Size = new System.Drawing.Size(55, 23);
-      this.button5.TabIndex = 12;
-      this.button5.Text = "戻る";
-      this.button5.UseVisualStyleBackColor = true;
-      this.button5.Click += new System.EventHandler(this.button3_Click);
+      this.btn_back.Font = new System.Drawing.Font("MS UI Gothic", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 128);
+      this.btn_back.Location = new System.Drawing.Point(626, 55);
+      this.btn_back.Name = "btn_back";
+      this.btn_back.Size = new System.Drawing.Size(55, 23);
+      this.btn_back.TabIndex = 12;
+      this.btn_back.Text = "戻る";
+      this.btn_back.UseVisualStyleBackColor = true;
+      this.btn_back.Click += new System.EventHandler(this.btn_back_Click);
       //
-      // button4
+      // btn_next
       //
-      this.button4.Font = new System.Drawing.Font("MS UI Gothic", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 128);
-      this.button4.Location = new System.Drawing.Point(684, 55);
-      this.button4.Name = "button4";
-      this.button4.Size = new System.Drawing.Size(55, 23);
-      this.button4.TabIndex = 13;
-      this.button4.Text = "次へ";
-      this.button4.UseVisualStyleBackColor = true;
-      this.button4.Click += new System.EventHandler(this.button4_Click);
+      this.btn_next.Font = new System.Drawing.Font("MS UI Gothic", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 128);
+      this.btn_next.Location = new System.Drawing.Point(684, 55);
+      this.btn_next.Name = "btn_next";
+      this.btn_next.Size = new System.Drawing.Size(55, 23);
+      this.btn_next.TabIndex = 13;
+      this.btn_next.Text = "次へ";
+      this.btn_next.UseVisualStyleBackColor = true;
+      this.btn_next.Click += new System.EventHandler(this.btn_next_Click);
       //
       // menuStrip1
       //
       this.menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+        this.ファイルToolStripMenuItem,
         this.設定ToolStripMenuItem,
-        this.ヘルプToolStripMenuItem,
-        this.ヘルプToolStripMenuItem1});
+        this.その他ToolStripMenuItem});
       this.menuStrip1.Location = new System.Drawing.Point(0, 0);
       this.menuStrip1.Name = "menuStrip1";
       this.menuStrip1.Size = new System.Drawing.Size(772, 24);
       this.menuStrip1.TabIndex = 8;
       this.menuStrip1.Text = "menuStrip1";
       //
+      // ファイルToolStripMenuItem
+      //
+      this.ファイルToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+        this.終了ToolStripMenuItem});
+      this.ファイルToolStripMenuItem.Name = "ファイルToolStripMenuItem";
+      this.ファイルToolStripMenuItem.Size = new System.Drawing.Size(51, 20);
+      this.ファイルToolStripMenuItem.Text = "ファイル";
+      //
+      // 終了ToolStripMenuItem
+      //
+      this.終了ToolStripMenuItem.Name = "終了ToolStripMenuItem";
+      this.終了ToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Q;
+      this.終了ToolStripMenuItem.Size = new System.Drawing.Size(132, 22);
+      this.終了ToolStripMenuItem.Text = "終了";
+      this.終了ToolStripMenuItem.Click += new System.EventHandler(this.終了ToolStripMenuItem_Click);
+      //
       // 設定ToolStripMenuItem
       //
       this.設定ToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-        this.終了ToolStripMenuItem1});
-      this.設定ToolStripMenuItem.Name = "設定ToolStripMenuItem";
-      this.設定ToolStripMenuItem.Size = new System.Drawing.Size(51, 20);
-      this.設定ToolStripMenuItem.Text = "ファイル";
-      //
-      // 終了ToolStripMenuItem1
-      //
-      this.終了ToolStripMenuItem1.Name = "終了ToolStripMenuItem1";
-      this.終了ToolStripMenuItem1.ShortcutKeys = System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Q;
-      this.終了ToolStripMenuItem1.Size = new System.Drawing.Size(132, 22);
-      this.終了ToolStripMenuItem1.Text = "終了";
-      this.終了ToolStripMenuItem1.Click += new System.EventHandler(this.終了ToolStripMenuItem1_Click);
-      //
-      // ヘルプToolStripMenuItem
-      //
-      this.ヘルプToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-        this.バージョン情報ToolStripMenuItem,
+        this.ログイン設定ToolStripMenuItem,
         this.コンテンツ設定ToolStripMenuItem,
         this.音設定ToolStripMenuItem});
-      this.ヘルプToolStripMenuItem.Name = "ヘルプToolStripMenuItem";
-      this.ヘルプToolStripMenuItem.Size = new System.Drawing.Size(41, 20);
-      this.ヘルプToolStripMenuItem.Text = "設定";
+      this.設定ToolStripMenuItem.Name = "設定ToolStripMenuItem";
+      this.設定ToolStripMenuItem.Size = new System.Drawing.Size(41, 20);
+      this.設定ToolStripMenuItem.Text = "設定";
       //
-      // バージョン情報ToolStripMenuItem
+      // ログイン設定ToolStripMenuItem
       //
-      this.バージョン情報ToolStripMenuItem.Name = "バージョン情報ToolStripMenuItem";
-      this.バージョン情報ToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.F1;
-      this.バージョン情報ToolStripMenuItem.Size = new System.Drawing.Size(156, 22);
-      this.バージョン情報ToolStripMenuItem.Text = "ログイン設定";
-      this.バージョン情報ToolStripMenuItem.Click += new System.EventHandler(this.バージョン情報ToolStripMenuItem_Click);
+      this.ログイン設定ToolStripMenuItem.Name = "ログイン設定ToolStripMenuItem";
+      this.ログイン設定ToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.F1;
+      this.ログイン設定ToolStripMenuItem.Size = new System.Drawing.Size(156, 22);
+      this.ログイン設定ToolStripMenuItem.Text = "ログイン設定";
+      this.ログイン設定ToolStripMenuItem.Click += new System.EventHandler(this.ログイン設定ToolStripMenuItem_Click);
       //
       // コンテンツ設定ToolStripMenuItem
       //
@@ -1334,21 +1334,21 @@ namespace WebBrowser {
       this.音設定ToolStripMenuItem.Text = "音設定";
       this.音設定ToolStripMenuItem.Click += new System.EventHandler(this.音設定ToolStripMenuItem_Click);
       //
-      // ヘルプToolStripMenuItem1
+      // その他ToolStripMenuItem
       //
-      this.ヘルプToolStripMenuItem1.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-        this.バージョン情報ToolStripMenuItem1});
-      this.ヘルプToolStripMenuItem1.Name = "ヘルプToolStripMenuItem1";
-      this.ヘルプToolStripMenuItem1.Size = new System.Drawing.Size(48, 20);
-      this.ヘルプToolStripMenuItem1.Text = "その他";
+      this.その他ToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+        this.バージョン情報ToolStripMenuItem});
+      this.その他ToolStripMenuItem.Name = "その他ToolStripMenuItem";
+      this.その他ToolStripMenuItem.Size = new System.Drawing.Size(48, 20);
+      this.その他ToolStripMenuItem.Text = "その他";
       //
-      // バージョン情報ToolStripMenuItem1
+      // バージョン情報ToolStripMenuItem
       //
-      this.バージョン情報ToolStripMenuItem1.Name = "バージョン情報ToolStripMenuItem1";
-      this.バージョン情報ToolStripMenuItem1.ShortcutKeys = System.Windows.Forms.Keys.F4;
-      this.バージョン情報ToolStripMenuItem1.Size = new System.Drawing.Size(157, 22);
-      this.バージョン情報ToolStripMenuItem1.Text = "バージョン情報";
-      this.バージョン情報ToolStripMenuItem1.Click += new System.EventHandler(this.バージョン情報ToolStripMenuItem1_Click);
+      this.バージョン情報ToolStripMenuItem.Name = "バージョン情報ToolStripMenuItem";
+      this.バージョン情報ToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.F4;
+      this.バージョン情報ToolStripMenuItem.Size = new System.Drawing.Size(157, 22);
+      this.バージョン情報ToolStripMenuItem.Text = "バージョン情報";
+      this.バージョン情報ToolStripMenuItem.Click += new System.EventHandler(this.バージョン情報ToolStripMenuItem_Click);
       //
       // lgn_btn
       //
@@ -1359,7 +1359,7 @@ namespace WebBrowser {
       this.lgn_btn.TabIndex = 1;
       this.lgn_btn.Text = "ログイン";
       this.lgn_btn.UseVisualStyleBackColor = true;
-      this.lgn_btn.Click += new System.EventHandler(this.button2_Click_1);
+      this.lgn_btn.Click += new System.EventHandler(this.lgn_btn_Click);
       //
       // progressBar1
       //
@@ -1386,21 +1386,21 @@ namespace WebBrowser {
       this.webBrowser1.Name = "webBrowser1";
       this.webBrowser1.Size = new System.Drawing.Size(631, 353);
       this.webBrowser1.TabIndex = 14;
-      this.webBrowser1.BeforeNewWindow += new System.EventHandler(this.BeforeNavigate);
+      this.webBrowser1.BeforeNewWindow += new System.EventHandler(this.webBrowser1_BeforeNewWindow);
       this.webBrowser1.NewWindow += new System.ComponentModel.CancelEventHandler(this.WebBrowser1_NewWindow);
       this.webBrowser1.DocumentCompleted += new System.Windows.Forms.WebBrowserDocumentCompletedEventHandler(this.webBrowser1_DocumentCompleted);
       //
-      // button2
+      // btn_clear
       //
-      this.button2.Font = new System.Drawing.Font("MS UI Gothic", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 128);
-      this.button2.Location = new System.Drawing.Point(437, 55);
-      this.button2.Name = "button2";
-      this.button2.Size = new System.Drawing.Size(78, 23);
-      this.button2.TabIndex = 10;
-      this.button2.TabStop = false;
-      this.button2.Text = "クリア";
-      this.button2.UseVisualStyleBackColor = true;
-      this.button2.Click += new System.EventHandler(this.button8_Click);
+      this.btn_clear.Font = new System.Drawing.Font("MS UI Gothic", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 128);
+      this.btn_clear.Location = new System.Drawing.Point(437, 55);
+      this.btn_clear.Name = "btn_clear";
+      this.btn_clear.Size = new System.Drawing.Size(78, 23);
+      this.btn_clear.TabIndex = 10;
+      this.btn_clear.TabStop = false;
+      this.btn_clear.Text = "クリア";
+      this.btn_clear.UseVisualStyleBackColor = true;
+      this.btn_clear.Click += new System.EventHandler(this.btn_clear_Click);
       //
       // label2
       //
@@ -1432,18 +1432,18 @@ namespace WebBrowser {
       this.btn_contents.TabIndex = 11;
       this.btn_contents.Text = "コンテンツ作成";
       this.btn_contents.UseVisualStyleBackColor = true;
-      this.btn_contents.Click += new System.EventHandler(this.button10_Click);
+      this.btn_contents.Click += new System.EventHandler(this.btn_contents_Click);
       //
-      // button1
+      // btn_search
       //
-      this.button1.Font = new System.Drawing.Font("MS UI Gothic", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 128);
-      this.button1.Location = new System.Drawing.Point(354, 55);
-      this.button1.Name = "button1";
-      this.button1.Size = new System.Drawing.Size(78, 23);
-      this.button1.TabIndex = 9;
-      this.button1.Text = "検索";
-      this.button1.UseVisualStyleBackColor = true;
-      this.button1.Click += new System.EventHandler(this.button1_Click);
+      this.btn_search.Font = new System.Drawing.Font("MS UI Gothic", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 128);
+      this.btn_search.Location = new System.Drawing.Point(354, 55);
+      this.btn_search.Name = "btn_search";
+      this.btn_search.Size = new System.Drawing.Size(78, 23);
+      this.btn_search.TabIndex = 9;
+      this.btn_search.Text = "検索";
+      this.btn_search.UseVisualStyleBackColor = true;
+      this.btn_search.Click += new System.EventHandler(this.btn_search_Click);
       //
       // comboBox1
       //
@@ -1458,17 +1458,17 @@ namespace WebBrowser {
       this.comboBox1.Size = new System.Drawing.Size(78, 23);
       this.comboBox1.TabIndex = 8;
       //
-      // casel_btn
+      // cancel_btn
       //
-      this.casel_btn.Enabled = false;
-      this.casel_btn.Font = new System.Drawing.Font("MS UI Gothic", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 128);
-      this.casel_btn.Location = new System.Drawing.Point(742, 55);
-      this.casel_btn.Name = "casel_btn";
-      this.casel_btn.Size = new System.Drawing.Size(64, 23);
-      this.casel_btn.TabIndex = 14;
-      this.casel_btn.Text = "ｷｬﾝｾﾙ";
-      this.casel_btn.UseVisualStyleBackColor = true;
-      this.casel_btn.Click += new System.EventHandler(this.casel_btn_Click);
+      this.cancel_btn.Enabled = false;
+      this.cancel_btn.Font = new System.Drawing.Font("MS UI Gothic", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 128);
+      this.cancel_btn.Location = new System.Drawing.Point(742, 55);
+      this.cancel_btn.Name = "cancel_btn";
+      this.cancel_btn.Size = new System.Drawing.Size(64, 23);
+      this.cancel_btn.TabIndex = 14;
+      this.cancel_btn.Text = "ｷｬﾝｾﾙ";
+      this.cancel_btn.UseVisualStyleBackColor = true;
+      this.cancel_btn.Click += new System.EventHandler(this.cancel_btn_Click);
       //
       // btn_ninki
       //
@@ -1479,7 +1479,7 @@ namespace WebBrowser {
       this.btn_ninki.TabIndex = 2;
       this.btn_ninki.Text = "人気動画";
       this.btn_ninki.UseVisualStyleBackColor = true;
-      this.btn_ninki.Click += new System.EventHandler(this.button6_Click_1);
+      this.btn_ninki.Click += new System.EventHandler(this.btn_ninki_Click);
       //
       // btn_come
       //
@@ -1490,7 +1490,7 @@ namespace WebBrowser {
       this.btn_come.TabIndex = 3;
       this.btn_come.Text = "ｺﾒﾝﾄ数";
       this.btn_come.UseVisualStyleBackColor = true;
-      this.btn_come.Click += new System.EventHandler(this.button3_Click_1);
+      this.btn_come.Click += new System.EventHandler(this.btn_come_Click);
       //
       // btn_sai
       //
@@ -1501,7 +1501,7 @@ namespace WebBrowser {
       this.btn_sai.TabIndex = 4;
       this.btn_sai.Text = "再生回数";
       this.btn_sai.UseVisualStyleBackColor = true;
-      this.btn_sai.Click += new System.EventHandler(this.button7_Click);
+      this.btn_sai.Click += new System.EventHandler(this.btn_sai_Click);
       //
       // btn_new
       //
@@ -1512,7 +1512,7 @@ namespace WebBrowser {
       this.btn_new.TabIndex = 5;
       this.btn_new.Text = "新着動画";
       this.btn_new.UseVisualStyleBackColor = true;
-      this.btn_new.Click += new System.EventHandler(this.button8_Click_1);
+      this.btn_new.Click += new System.EventHandler(this.btn_new_Click);
       //
       // btn_rireki
       //
@@ -1523,7 +1523,7 @@ namespace WebBrowser {
       this.btn_rireki.TabIndex = 6;
       this.btn_rireki.Text = "視聴履歴";
       this.btn_rireki.UseVisualStyleBackColor = true;
-      this.btn_rireki.Click += new System.EventHandler(this.button9_Click);
+      this.btn_rireki.Click += new System.EventHandler(this.btn_rireki_Click);
       //
       // webBrowser2
       //
@@ -1544,18 +1544,18 @@ namespace WebBrowser {
       this.Controls.Add(this.btn_sai);
       this.Controls.Add(this.btn_come);
       this.Controls.Add(this.btn_ninki);
-      this.Controls.Add(this.casel_btn);
+      this.Controls.Add(this.cancel_btn);
       this.Controls.Add(this.comboBox1);
-      this.Controls.Add(this.button1);
+      this.Controls.Add(this.btn_search);
       this.Controls.Add(this.btn_contents);
-      this.Controls.Add(this.button2);
+      this.Controls.Add(this.btn_clear);
       this.Controls.Add(this.label2);
       this.Controls.Add(this.keyword_txt);
       this.Controls.Add(this.panel1);
       this.Controls.Add(this.progressBar1);
       this.Controls.Add(this.lgn_btn);
-      this.Controls.Add(this.button4);
-      this.Controls.Add(this.button5);
+      this.Controls.Add(this.btn_next);
+      this.Controls.Add(this.btn_back);
       this.Controls.Add(this.menuStrip1);
       this.Controls.Add(this.webBrowser2);
       this.Icon = (System.Drawing.Icon)resources.GetObject("$this.Icon");
