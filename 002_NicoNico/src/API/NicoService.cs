@@ -111,8 +111,7 @@ namespace NicoNico.API
         // 動画情報
         public VideoInfoResponse VideoInfo(string videoId)
         {
-            int taskId = 0;
-            VideoInfoRequest req = new VideoInfoRequest(taskId, _sessionInfo);
+            VideoInfoRequest req = new VideoInfoRequest(0, _sessionInfo);
             AddAsyncOperation(req);
             try { return req.GetResponse(videoId); }
             finally { RemoveAsyncOperation(req); }

@@ -64,9 +64,8 @@ namespace NicoNico.API
 		/// </summary>
 		public Int32 Timeout
 		{
-			// The cast keeps the public type Int32; the default set in InitializeComponent is 60 *
-			// 1000 = 60000 ms, one minute.
-			get { return (Int32)_sessionInfo.Timeout; }
+			// The default set in InitializeComponent is 60 * 1000 = 60000 ms, one minute.
+			get { return _sessionInfo.Timeout; }
 			set { _sessionInfo.Timeout = value; }
 		}
 

@@ -91,7 +91,7 @@ namespace NicoNico.API.Request
 			AsyncCompleted += callback;
 
 			// Marked Conditional("DEBUG"), so this call disappears in release builds.
-			InitalizeDebug();
+			InitializeDebug();
 		}
 
 		/// <summary>
@@ -322,7 +322,7 @@ namespace NicoNico.API.Request
 		/// Debug 設定の初期化。
 		/// </summary>
 		[Conditional("DEBUG")]
-		private void InitalizeDebug()
+		private void InitializeDebug()
 		{
 			if (ServicePointManager.ServerCertificateValidationCallback == null)
 			{

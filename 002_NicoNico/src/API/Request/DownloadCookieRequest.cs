@@ -79,7 +79,7 @@ namespace NicoNico.API.Request
             _dataSet.URL = url;
             _dataSet.Cookies = _sessionInfo.Cookies;
 
-            HttpWebRequest req = CreateHttpGetRequest(url, "http://www.nicovideo.jp/");
+            HttpWebRequest req = CreateHttpGetRequest(url, NicoUrl.WatchReferer);
 
             IAsyncResult result = req.BeginGetResponse(null, req);
             WaitHandle.WaitAny(new WaitHandle[] { _waitHandle, result.AsyncWaitHandle }, Timeout.Infinite, false);

@@ -75,11 +75,11 @@ namespace NicoNico.API.Request
             this._interval = interval;
             this._waitHandle.Reset();
             var worker = new DownloadFileWorkerEventHandler(this.ThreadStart);
-            var result = worker.BeginInvoke(url, path, null, null);
+            worker.BeginInvoke(url, path, null, null);
         }
         /// <summary>
-        /// Throws if the request was canceled; otherwise returns a view of the shared data set,
-        /// which may still be filling if the download has not ended.
+        /// Throws if the request was canceled; otherwise returns a copy of the data set as it
+        /// stands, which is partial if the download has not ended.
         /// </summary>
         public DownloadFileResponse EndGetResponse()
         {
@@ -116,11 +116,11 @@ namespace NicoNico.API.Request
                 DownloadFileResponse response;
                 lock (this._syncObject)
                     response = new DownloadFileResponse(this._dataSet);
-                var onAsyncCompleted = new DownloadFileCompletedEventArgs(response, this._exception, this._canceled, this._taskId);
-                this.OnAsyncCompleted(onAsyncCompleted);
+                var args = new DownloadFileCompletedEventArgs(response, this._exception, this._canceled, this._taskId);
+                this.OnAsyncCompleted(args);
                 // Marshals ThreadEnd onto the context captured in _asyncOp, so the completed
                 // handler runs there (the UI thread under Windows Forms).
-                this._asyncOp.PostOperationCompleted(this.ThreadEnd, onAsyncCompleted);
+                this._asyncOp.PostOperationCompleted(this.ThreadEnd, args);
             }
         }
         protected void ThreadEnd(object operationState)
@@ -142,13 +142,12 @@ namespace NicoNico.API.Request
                 _dataSet.FilePath = path;
             }
 
-            // The second argument is passed to CreateHttpGetRequest as a fixed player URL; its
-            // exact use there is not shown.
-            var request = base.CreateHttpGetRequest(url, "http://www.nicovideo.jp/swf/nicoplayer.swf?ts=1219993455");
+            // The player's URL goes as the referer.
+            var request = base.CreateHttpGetRequest(url, NicoUrl.NicoPlayer);
             var httpResult = request.BeginGetResponse(null, request);
             // Returns when either the cancel handle or the HTTP response handle is set; only a
             // completed response continues into the download.
-            var waitTask = WaitHandle.WaitAny(new WaitHandle[] { _waitHandle, httpResult.AsyncWaitHandle });
+            WaitHandle.WaitAny(new WaitHandle[] { _waitHandle, httpResult.AsyncWaitHandle });
 
             if (httpResult.IsCompleted)
             {
@@ -172,7 +171,7 @@ namespace NicoNico.API.Request
                     catch { _stream.Close(); _file.Close(); throw; }
                     // Blocks with no timeout until ReadStream sets the event; the using disposes
                     // it only after that.
-                    _downloadWait.WaitOne(-1, false);
+                    _downloadWait.WaitOne(Timeout.Infinite, false);
                 }
                 // A read or write error that ReadStream caught fails the download here.
                 if (_exception != null) throw _exception;
@@ -183,7 +182,7 @@ namespace NicoNico.API.Request
         {
             // Waits for either the read to finish or the cancel handle, so a cancel is noticed
             // between chunks.
-            var waitTask = WaitHandle.WaitAny(new WaitHandle[] { _waitHandle, asyncResult.AsyncWaitHandle });
+            WaitHandle.WaitAny(new WaitHandle[] { _waitHandle, asyncResult.AsyncWaitHandle });
 
             try
             {

@@ -1,5 +1,3 @@
-using NicoNico.API.Request;
-
 namespace NicoNico.API.Request
 {
     /// <summary>
@@ -8,8 +6,8 @@ namespace NicoNico.API.Request
     public class DownloadFileResponse
     {
         /// <summary>
-        /// Holds a reference to the shared data set, so values reflect later updates made by the
-        /// request.
+        /// The data set is a struct, so this holds its own copy; later updates made by the request
+        /// do not show here.
         /// </summary>
         protected DownloadFileDataSet _dataSet;
 

@@ -158,7 +158,7 @@ namespace NicoNico.API.Request
 			String param = CreateGetCommentRequest(
 				videoInfo.UserId, videoInfo.ThreadId, when, resFrom, _dataSet.WaybackKey);
 			HttpWebRequest req = CreateHttpPostRequest(
-				videoInfo.MessageServer, "http://www.nicovideo.jp/swf/nicoplayer.swf?ts=1219993455", param);
+				videoInfo.MessageServer, NicoUrl.GetCommentReferer, param);
 
 			IAsyncResult ar = req.BeginGetResponse(null, req);
 

@@ -79,7 +79,7 @@ namespace NicoNico.API.Request
 
             // The mail address and password go in the POST body, not in the URL.
             string param = CreateLoginRequest(mail, password);
-            HttpWebRequest req = CreateHttpPostRequest("https://secure.nicovideo.jp/secure/login", "http://www.nicovideo.jp/", param);
+            HttpWebRequest req = CreateHttpPostRequest(NicoUrl.Login, NicoUrl.LoginReferer, param);
 
             IAsyncResult result = req.BeginGetResponse(null, req);
             WaitHandle.WaitAny(new WaitHandle[] { _waitHandle, result.AsyncWaitHandle }, Timeout.Infinite, false);

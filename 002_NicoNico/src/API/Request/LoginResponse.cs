@@ -18,7 +18,6 @@ namespace NicoNico.API.Request
 		/// <param name="dataSet"></param>
 		public LoginResponse(LoginDataSet dataSet)
 		{
-			// No null check, so a null set fails on the first property read.
 			_dataSet = dataSet;
 		}
 

@@ -72,8 +72,8 @@ namespace NicoNico.API.Request
 
         protected void ThumbnailHtmlWorker(string videoId)
         {
-            string url = string.Format("http://www.nicovideo.jp/thumb/{0}", videoId);
-            HttpWebRequest req = CreateHttpGetRequest(url, "http://www.nicovideo.jp/");
+            string url = string.Format(NicoUrl.ThumbnailHtml, videoId);
+            HttpWebRequest req = CreateHttpGetRequest(url, NicoUrl.ThumbnailHtmlReferer);
 
             IAsyncResult result = req.BeginGetResponse(null, req);
             WaitHandle.WaitAny(new WaitHandle[] { _waitHandle, result.AsyncWaitHandle }, Timeout.Infinite, false);

@@ -148,8 +148,8 @@ namespace NicoNico.API.Request
 		protected void ThumbnailInfoWorker(String videoId)
 		{
 			String url = String.Format(
-				"http://www.nicovideo.jp/api/getthumbinfo/{0}", videoId);
-			HttpWebRequest req = CreateHttpGetRequest(url, "http://www.nicovideo.jp/");
+				NicoUrl.ThumbnailInfo, videoId);
+			HttpWebRequest req = CreateHttpGetRequest(url, NicoUrl.ThumbnailInfoReferer);
 
 			IAsyncResult ar = req.BeginGetResponse(null, req);
 

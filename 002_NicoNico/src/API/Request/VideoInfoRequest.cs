@@ -76,8 +76,8 @@ namespace NicoNico.API.Request
         {
             _dataSet.VideoId = videoId;
 
-            string url = string.Format("http://www.nicovideo.jp/api/getflv/{0}", videoId);
-            HttpWebRequest req = CreateHttpGetRequest(url, string.Format("http://www.nicovideo.jp/watch/{0}", videoId));
+            string url = string.Format(NicoUrl.GetFlv, videoId);
+            HttpWebRequest req = CreateHttpGetRequest(url, string.Format(NicoUrl.GetFlvReferer, videoId));
 
             IAsyncResult result = req.BeginGetResponse(null, req);
             WaitHandle.WaitAny(new WaitHandle[] { _waitHandle, result.AsyncWaitHandle }, Timeout.Infinite, false);
