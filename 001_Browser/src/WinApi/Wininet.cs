@@ -109,7 +109,7 @@ namespace WinApi
             int buflen = 0;
             int prevLen = 0;
             IntPtr enumHandle = IntPtr.Zero;
-            bool flag = false;
+            bool fetched = false;
             string path = string.Empty;
             // A first call with no buffer only fetches the size needed for the first entry.
             enumHandle = FindFirstUrlCacheEntry(null, IntPtr.Zero, ref buflen);
@@ -132,28 +132,28 @@ namespace WinApi
                 // The size is reset before each call, because a failed call writes the needed size
                 // into buflen.
                 buflen = prevLen;
-                String path1 = Marshal.PtrToStringAnsi(ice.lpszSourceUrlName);
-                String path2 = Marshal.PtrToStringAnsi(ice.lpszLocalFileName);
-                if (path1.Equals(url))
+                String sourceUrl = Marshal.PtrToStringAnsi(ice.lpszSourceUrlName);
+                String localFile = Marshal.PtrToStringAnsi(ice.lpszLocalFileName);
+                if (sourceUrl.Equals(url))
                 {
-                    path = path2;
+                    path = localFile;
                     break;
                 }
 
-                flag = FindNextUrlCacheEntry(enumHandle, buffer, ref buflen);
+                fetched = FindNextUrlCacheEntry(enumHandle, buffer, ref buflen);
                 // Only an end-of-data error ends the loop; after other failures the loop goes on
                 // and rereads the same entry.
-                if (!flag && Marshal.GetLastWin32Error() == 259)
+                if (!fetched && Marshal.GetLastWin32Error() == 259)
                 {
                     break;
                 }
                 // When the entry is too large, the buffer grows to the reported size and the same
                 // entry is fetched again.
-                if (!flag && buflen > prevLen)
+                if (!fetched && buflen > prevLen)
                 {
                     prevLen = buflen;
                     buffer = Marshal.ReAllocHGlobal(buffer, (IntPtr)prevLen);
-                    flag = FindNextUrlCacheEntry(enumHandle, buffer, ref buflen);
+                    fetched = FindNextUrlCacheEntry(enumHandle, buffer, ref buflen);
                 }
             }
 
@@ -187,9 +187,7 @@ namespace WinApi
 
             // Cookie pairs come back joined by ";"; they are returned joined by "," instead, e.g.
             // "a=1; b=2" becomes "a=1, b=2".
-            String tmp = cookieData.ToString().Replace(";", ",");
-
-            return tmp;
+            return cookieData.ToString().Replace(";", ",");
         }
 
         #endregion

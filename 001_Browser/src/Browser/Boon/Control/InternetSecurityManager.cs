@@ -31,7 +31,7 @@ namespace Browser.Boon.Control
             set { _security[1] = value; }
         }
 
-        public SecurityFlags SecurityFragsZoneB
+        public SecurityFlags SecurityFlagsZoneB
         {
             get { return _security[2]; }
             set { _security[2] = value; }
@@ -149,7 +149,7 @@ namespace Browser.Boon.Control
                 pPolicy = ComDefines.URLPOLICY_DISALLOW;
                 return ComDefines.S_OK;
             }
-            else if (0x2000 == dwAction)
+            else if (URLACTION.BEHAVIOR_RUN == dwAction)
             {
                 pPolicy = ComDefines.URLPOLICY_DISALLOW;
                 return ComDefines.S_OK;

@@ -176,7 +176,7 @@ namespace Browser.Boon.Control
 	/// URLPOLICYコレクション
 	/// (urlmon.h 51:58)
 	/// </summary>
-	public static class URLPOLYCY
+	public static class URLPOLICY
 	{
 		/// <summary>
 		/// Compare the policy byte from ProcessUrlAction after masking it with MASK_PERMISSIONS:
@@ -347,7 +347,7 @@ namespace Browser.Boon.Control
 					uint dwReserved);
 
 		/// <summary>
-		/// dwAction is a URLACTION constant. The byte written to pPolicy is a URLPOLYCY value, and
+		/// dwAction is a URLACTION constant. The byte written to pPolicy is a URLPOLICY value, and
 		/// cbPolicy gives its size, 1 for a byte.
 		/// </summary>
 		[PreserveSig()]
