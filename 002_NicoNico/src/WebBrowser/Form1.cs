@@ -27,7 +27,7 @@ namespace WebBrowser {
     private Sound sound = Sound.GetInstance();
     private bool IsLogin = false;
     private string keyword_dir = "";
-    private string base_dir = "contents";
+    internal string base_dir = "contents";
     private string html_base = "";
     private string url = "";
     private string open_url = "";

@@ -6,11 +6,10 @@ namespace WebBrowser {
 
   /// <summary>
   /// Shows the snippet files that Form1 made for one page in the temp folder, and saves them to
-  /// contents\&lt;keyword&gt;.
+  /// the owner Form1's contents folder (base_dir), under the keyword.
   /// </summary>
   public class SettingForm3 : System.Windows.Forms.Form {
     private Config config = Config.GetInstance();
-    private string base_dir = "contents";
     private string keyword_dir = "";
 
     public SettingForm3() {
@@ -40,7 +39,7 @@ namespace WebBrowser {
     }
 
     private void save_btn_Click(object sender, EventArgs e) {
-      string dir = Path.Combine(base_dir, keyword_dir);
+      string dir = Path.Combine(((Form1)this.Owner).base_dir, keyword_dir);
       Directory.CreateDirectory(dir);
       StringBuilder made = new StringBuilder();
       foreach(string name in this.file_list.Items) {
